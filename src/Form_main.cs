@@ -49,7 +49,7 @@ namespace RalraLor
 
         /// <summary>
         /// Runs on its own background thread so the splash form gets its own message loop through
-        /// ShowDialog while the main form finishes building. The timeout is boxed as an object,
+        /// ShowDialog beside the main window's loop. The timeout is boxed as an object,
         /// because ParameterizedThreadStart passes its argument that way.
         /// </summary>
         private void SplashFormThread(object timeoutObject)
@@ -117,13 +117,11 @@ namespace RalraLor
         }
 
         /// <summary>
-        /// The splash starts before InitializeComponent so it appears while the controls are being
-        /// built. It closes itself after 3000 ms.
+        /// The splash is started from Form_main_Shown, once the main window has its handles; it
+        /// closes itself after 3000 ms.
         /// </summary>
         public Form_main()
         {
-            StartSplashScreen(3000);
-            
             InitializeComponent();
 
             Process currentProcess = Process.GetCurrentProcess();
@@ -1201,7 +1199,7 @@ namespace RalraLor
 
         private void Form_main_Shown(object sender, EventArgs e)
         {
-
+            StartSplashScreen(3000);
         }
 
         /// <summary>

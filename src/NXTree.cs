@@ -4,8 +4,6 @@ using System.Windows.Forms;
 
 namespace RalraLor
 {
-    public delegate void ObjSelectedEventHandler(object sender, ObjSelectedArgs e);
-
     /// <summary>
     /// Carries what a node held when the user selected it: its Tag (null for the orphans node and
     /// "brak:" placeholders), its shown text and its ID string.
@@ -126,11 +124,11 @@ namespace RalraLor
             // Definitacja obiektu PC - na którym wszystko wipa
             Defs.cmd_info_t info = new Defs.cmd_info_t()
             {
-                memory = new Defs.memory_t()
+                memory = new Defs.memconf_t()
                 {
-                    code = new Defs.link_t(),
-                    data = new Defs.link_t(),
-                    ram = new Defs.link_t()
+                    code = new Defs.memmap_t(),
+                    data = new Defs.memmap_t(),
+                    ram = new Defs.memmap_t()
                 },
                 bl_version = 0x01,
                 id = 0x3A696969,
@@ -138,12 +136,12 @@ namespace RalraLor
             };
             //info
             info.type = (byte)DeviceXML.GetTypeByName("RALRALOR");
-            info.version[0] = (sbyte)'V';
-            info.version[1] = (sbyte)' ';
-            info.version[2] = (sbyte)'1';
-            info.version[3] = (sbyte)'.';
-            info.version[4] = (sbyte)'0';
-            info.version[5] = (sbyte)'7';
+            info.version[0] = (byte)'V';
+            info.version[1] = (byte)' ';
+            info.version[2] = (byte)'1';
+            info.version[3] = (byte)'.';
+            info.version[4] = (byte)'0';
+            info.version[5] = (byte)'7';
 
             PC = new Device(0, info);
 
