@@ -267,8 +267,9 @@ namespace RalraLor
 
                 if (itsShouldBeClosed == true)
                 {
-                    // Hiding a modal form ends ShowDialog and runs FormClosing as a normal close.
-                    this.Hide();
+                    // Closing the modal form ends ShowDialog and runs FormClosing as a normal close;
+                    // Mono's modal loop, unlike .NET's, does not end when the form is only hidden.
+                    this.Close();
                 }
             }
         }
