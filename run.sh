@@ -11,6 +11,9 @@ fi
 # the panel stand-in connects once Połącz is clicked, on any of this machine's addresses
 python3 stubs/panel.py $(hostname -I) 127.0.0.1 > panel.log 2>&1 &
 panel=$!
-trap 'kill $panel ${xvfb:-} 2>/dev/null' EXIT
+# the update-server stand-in, reached through the proxy setting
+python3 stubs/update_server.py --port 8080 > update_server.log 2>&1 &
+server=$!
+trap 'kill $panel $server ${xvfb:-} 2>/dev/null' EXIT
 cd src/bin/Debug/net48
-MONO_IOMAP=all mono RalraLor.exe
+http_proxy=http://127.0.0.1:8080 MONO_IOMAP=all mono RalraLor.exe
