@@ -283,6 +283,10 @@ namespace RalraLor
 
         private static void AddSegment(List<MemorySegment> array, byte[] bytes, uint startAddress)
         {
+            // the buffer is flushed at every address jump, also before the first data record
+            if (bytes.Length == 0)
+                return;
+
             MemorySegment msegment = new MemorySegment(startAddress, (uint)bytes.Length, "");
             msegment.bytes = bytes;
             array.Add(msegment);
