@@ -69,7 +69,7 @@ namespace RalraLor.Tests
         {
             string path = Path.Combine(Path.GetTempPath(), "poza_pamiecia.hex");
             // one data record at 0x00F00000, past the relay's code memory
-            File.WriteAllText(path, ":0200000400F00A\n:04000000010203040A\n:00000001FF\n");
+            File.WriteAllText(path, ":0200000400F00A\n:0400000001020304F2\n:00000001FF\n");
             using (Bus bus = new Bus())
             {
                 Device relay = bus.Find(bus.Discover(), DevType.tukanRelay);
