@@ -37,12 +37,15 @@ namespace RalraLor.Tests
             bool[] results = null;
             string lastError = null;
             ManualResetEvent complete = new ManualResetEvent(false);
-            bus.Updater.UpdateErrorEvent += (s, msg) => lastError = msg;
+            ManualResetEvent failed = new ManualResetEvent(false);
+            bus.Updater.UpdateErrorEvent += (s, msg) => { lastError = msg; failed.Set(); };
             bus.Updater.UpdateCompleteEvent += (s, r) => { results = r; complete.Set(); };
 
             device.SetUpgradeQueue(new FirmwareFile { devType = device.about.type, path = path, version = "1.07" });
             bus.Updater.StartUpdate(new Device[] { device }, bus.Port);
             Assert.True(complete.WaitOne(120000), "Aktualizacja nie zakończyła się");
+            // without a message loop the error and the completion may come in either order
+            failed.WaitOne(results[0] ? 0 : 5000);
             error = lastError;
             return results;
         }

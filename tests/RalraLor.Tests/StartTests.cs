@@ -20,7 +20,7 @@ namespace RalraLor.Tests
                     RichTextBox log = (RichTextBox)form.Controls.Find("richTextBox_console", true)[0];
 
                     Assert.Equal("RALRALOR", tree.Nodes[0].Text);
-                    Assert.Equal(0, tree.Nodes[0].Nodes.Count);
+                    Assert.Empty(tree.Nodes[0].Nodes);
                     // the firmware check starts 3 s after the start; the splash closes after 3 s too
                     Helpers.WaitFor(() => log.Text.Contains("Sprawdzanie dostępności nowych wersji"), 15000, "linia sprawdzania oprogramowania");
                     Helpers.WaitFor(() => log.Text.Contains("<E>") || log.Text.Contains("Brak nowych"), 15000, "wynik sprawdzania");
