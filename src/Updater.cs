@@ -75,7 +75,8 @@ namespace RalraLor
             Waiter.UseMarquee(true, Waiter.Level.Low);
             Waiter.SetText("Odpytywanie urządzeń na magistrali", Waiter.Level.Low);
 
-            backgroundWorker_discoverer.RunWorkerAsync(port);
+            Command.SetPort(port);
+            backgroundWorker_discoverer.RunWorkerAsync();
             return false;
         }
 
@@ -88,7 +89,6 @@ namespace RalraLor
             List<Device> devices = new List<Device>();
             e.Result = devices.ToArray();
 
-            Command.SetPort((ConnectionPort)e.Argument);
             Command.BroadShoutStart(0, BROADSHOUT_LENGTH_IN_TICKS, CYCLE_LENGTH_IN_TICKS);
 
             List<byte[]> answers;
