@@ -115,13 +115,12 @@ namespace RalraLor
 
             for (int i = 0; i < answers.Count; i++)
             {
-                object info = new Defs.cmd_info_t();
-                Command.ByteArrayToStructure(answers[i], ref info);
+                object boxed = new Defs.cmd_info_t();
+                Command.ByteArrayToStructure(answers[i], ref boxed);
+                Defs.cmd_info_t info = (Defs.cmd_info_t)boxed;
 
-                if (devices.Exists(d => d.about.ID == ((Defs.cmd_info_t)info).id))
-                    continue;
-
-                devices.Add(new Device((int)heads[i].addr, (Defs.cmd_info_t)info));
+                if (!devices.Exists(d => d.about.ID == info.id))
+                    devices.Add(new Device((int)heads[i].addr, info));
             }
             e.Result = devices.ToArray();
         }
