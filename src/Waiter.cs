@@ -105,7 +105,7 @@ namespace RalraLor
             UpdateAllLevels();
 
             // The result is true once the window is closed, so a worker can stop when the user
-            // closed it early.
+            // closed it early. From Reset on the window counts as shown, even before ShowDialog.
             return (!isShown);
         }
 
@@ -143,6 +143,9 @@ namespace RalraLor
 
         public static void Reset()
         {
+            // Every transfer calls Reset just before it starts its worker, and the dialog is shown
+            // only after that; FormClosing clears the flag again after its own Reset.
+            isShown = true;
             itsShouldBeClosed = false;
             canAbort = true;
             timerPrescaler = 0;

@@ -86,9 +86,24 @@ namespace RalraLor.Tests
             }
         }
 
+        /// <summary>
+        /// Shows the Waiter as Form_main does, until Done; a transfer that never ends closes it
+        /// after a minute.
+        /// </summary>
+        private static void ShowWaiter(Bus bus)
+        {
+            using (System.Windows.Forms.Timer timeout = new System.Windows.Forms.Timer { Interval = 60000 })
+            {
+                timeout.Tick += (s, e) => Waiter.Done();
+                timeout.Start();
+                bus.Waiter.ShowDialog();
+            }
+        }
+
         [Fact]
         public void Settings_BackupGivesTheDeviceBytesAndRestoreIsReadBack()
         {
+            SynchronizationContext testContext = SynchronizationContext.Current;
             using (Bus bus = new Bus())
             {
                 Device mainboard = bus.Find(bus.Discover(), DevType.mainboard);
@@ -98,23 +113,31 @@ namespace RalraLor.Tests
                 bool? readError = null, writeError = null;
                 viewer.MemoryReadComplete += (s, isError) => { readError = isError; Waiter.Done(); };
                 viewer.MemoryWriteComplete += (s, isError) => { writeError = isError; Waiter.Done(); };
+                // as in Form_main, the completions come through the message loop of ShowDialog
+                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                try
+                {
+                    // as Form_main does it: start the transfer, then show the Waiter until Done
+                    Assert.False(viewer.GetMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, (uint)size));
+                    ShowWaiter(bus);
+                    Assert.Equal(false, readError);
+                    Assert.Equal(Enumerable.Range(0, size).Select(i => (byte)(i * 7 + 3)), viewer.GetMemory());
 
-                // as Form_main does it: start the transfer, then show the Waiter until Done
-                Assert.False(viewer.GetMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, (uint)size));
-                bus.Waiter.ShowDialog();
-                Assert.Equal(false, readError);
-                Assert.Equal(Enumerable.Range(0, size).Select(i => (byte)(i * 7 + 3)), viewer.GetMemory());
+                    byte[] settings = Enumerable.Range(0, size).Select(i => (byte)(255 - i)).ToArray();
+                    Assert.False(viewer.SendMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, settings));
+                    ShowWaiter(bus);
+                    Assert.Equal(false, writeError);
 
-                byte[] settings = Enumerable.Range(0, size).Select(i => (byte)(255 - i)).ToArray();
-                Assert.False(viewer.SendMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, settings));
-                bus.Waiter.ShowDialog();
-                Assert.Equal(false, writeError);
-
-                readError = null;
-                Assert.False(viewer.GetMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, (uint)size));
-                bus.Waiter.ShowDialog();
-                Assert.Equal(false, readError);
-                Assert.Equal(settings, viewer.GetMemory());
+                    readError = null;
+                    Assert.False(viewer.GetMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, (uint)size));
+                    ShowWaiter(bus);
+                    Assert.Equal(false, readError);
+                    Assert.Equal(settings, viewer.GetMemory());
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(testContext);
+                }
             }
         }
 
