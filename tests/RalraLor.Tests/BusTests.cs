@@ -100,6 +100,26 @@ namespace RalraLor.Tests
             }
         }
 
+        /// <summary>
+        /// The WindowsForms context of this thread: it posts through a control made on it, as
+        /// Mono's WindowsForms context does for the one thread that used it first (in the tests,
+        /// another test's thread).
+        /// </summary>
+        private sealed class ThreadFormsContext : SynchronizationContext
+        {
+            private readonly System.Windows.Forms.Control control = new System.Windows.Forms.Control();
+
+            public ThreadFormsContext()
+            {
+                control.CreateControl();
+            }
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                control.BeginInvoke(d, state);
+            }
+        }
+
         [Fact]
         public void Settings_BackupGivesTheDeviceBytesAndRestoreIsReadBack()
         {
@@ -114,7 +134,7 @@ namespace RalraLor.Tests
                 viewer.MemoryReadComplete += (s, isError) => { readError = isError; Waiter.Done(); };
                 viewer.MemoryWriteComplete += (s, isError) => { writeError = isError; Waiter.Done(); };
                 // as in Form_main, the completions come through the message loop of ShowDialog
-                SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+                SynchronizationContext.SetSynchronizationContext(new ThreadFormsContext());
                 try
                 {
                     // as Form_main does it: start the transfer, then show the Waiter until Done
