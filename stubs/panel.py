@@ -23,6 +23,7 @@ ID_PC = 0x3A696969
 FROM_PC, TO_PC, LINK, EOT = 0x55, 0x66, 0x33, 0xAA
 VERSION_OFFSET = 0x20          # where the application image keeps its six-byte version text
 BUS_DELAY = 0.005              # the bus answers a few milliseconds after a request
+BROADCAST_DELAY = 0.1          # devices answer a broadcast in its cycles, not the moment it starts
 INFO = struct.Struct('<B' + 'IIB' * 3 + '6sIBH')
 
 
@@ -154,6 +155,7 @@ class Panel:
         if cmd == 'b' and port == 0:
             found = [dev for dev in self.devices if dev.in_boot_loader]
             self.log('b: odpowiada %d urządzeń' % len(found))
+            time.sleep(BROADCAST_DELAY)
             for dev in found:
                 self.answer(dev, 0, 'i', dev.info())
                 time.sleep(0.01)
