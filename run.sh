@@ -14,6 +14,6 @@ panel=$!
 # the update-server stand-in, reached through the proxy setting
 python3 stubs/update_server.py --port 8080 > update_server.log 2>&1 &
 server=$!
-trap 'kill $panel $server ${xvfb:-} 2>/dev/null' EXIT
+trap 'kill $panel $server ${xvfb:-} 2>/dev/null || true' EXIT
 cd src/bin/Debug/net48
 http_proxy=http://127.0.0.1:8080 MONO_IOMAP=all mono RalraLor.exe
