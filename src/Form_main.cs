@@ -41,6 +41,8 @@ namespace RalraLor
         
         private bool memoryReadIsReadingSettingsToFile;
         private bool memoryReadIsWritingSettingsToFile;
+        // The device whose fast mode the running settings transfer switches off when it ends.
+        private Device settingsFastModeDevice;
 
         private MemoryViewer memoryViewer; 
         private Color changedCellColor = Color.Tomato;
@@ -538,11 +540,14 @@ namespace RalraLor
             // it.
             memoryReadIsReadingSettingsToFile = true;
 	        // The wait dialog is shown only when GetMemory returns false. SetFastMode(false) runs
-	        // after the dialog closes, or at once when GetMemory returns true.
+	        // in onMemoryReadComplete, once the worker has left the bus, or at once when GetMemory
+	        // returns true.
 	        if (!memoryViewer.GetMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, (uint)DeviceXML.GetDataSettingsSize(sel_dev.about.type)))
+	        {
+	            settingsFastModeDevice = ret ? sel_dev : null;
 	            czekacz.ShowDialog();
-
-            if (ret)
+	        }
+            else if (ret)
                 Command.SetFastMode(false, sel_dev);
         }
         /// <summary>
@@ -616,10 +621,13 @@ namespace RalraLor
             // This flag sends the write completion to the settings path in onMemoryWriteComplete.
             // Nothing shown resets it.
             memoryReadIsWritingSettingsToFile = true;
+            // As for the read, fast mode goes off in onMemoryWriteComplete when the write started.
             if (!memoryViewer.SendMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, buffer))
+            {
+                settingsFastModeDevice = ret ? sel_dev : null;
                 czekacz.ShowDialog();
-
-            if (ret)
+            }
+            else if (ret)
                 Command.SetFastMode(false, sel_dev);
             
         }
@@ -1073,6 +1081,8 @@ namespace RalraLor
             if (memoryReadIsReadingSettingsToFile)
             {
                 Waiter.Done();
+                if (settingsFastModeDevice != null)
+                    Command.SetFastMode(false, settingsFastModeDevice);
                 if (isError)
                 {
                     try
@@ -1121,6 +1131,8 @@ namespace RalraLor
             if (memoryReadIsWritingSettingsToFile)
             {
                 Waiter.Done();
+                if (settingsFastModeDevice != null)
+                    Command.SetFastMode(false, settingsFastModeDevice);
                 if (isError)
                     return;
 
