@@ -221,8 +221,8 @@ namespace RalraLor
                 }
             }
             // Reached when every write ended with a checksum mismatch or with checks that all
-            // threw. In that case the method still returns true.
-            return true;
+            // threw: the memory was never verified.
+            return false;
         }
 
         public bool ChkSegment(ushort updatePort, MemorySegment segment)
@@ -683,9 +683,8 @@ namespace RalraLor
 
                     memory_stream.Write(memory_interim, 0, memory_interim.Length);
 
-                    // Integer division can show a total one lower than the number of chunks. For
-                    // example, length 600 with max 248 shows "3 of 2".
-                    Waiter.SetText(String.Format("Blok {0} z {1}", i / about.max_memget_size + 1, length / (about.max_memget_size)), Waiter.Level.Low);
+                    // The total counts a shorter last chunk too, e.g. length 600 with max 248 gives 3.
+                    Waiter.SetText(String.Format("Blok {0} z {1}", i / about.max_memget_size + 1, (length + about.max_memget_size - 1) / about.max_memget_size), Waiter.Level.Low);
 
                     // A true return from SetProgress means the user cancelled.
                     if (Waiter.SetProgress((int)i, (int)length, Waiter.Level.Low))
@@ -897,8 +896,8 @@ namespace RalraLor
                         {
                             if (!isFirmwareUpdate)
                             {
-                                Waiter.SetText(String.Format("Blok {0} z {1}", i_k1 / about.max_memset_size + k1 + 1, memory.Length / about.max_memset_size), Waiter.Level.Low);
-                                if (Waiter.SetProgress((int)(i_k1 / about.max_memset_size + k1), (int)(memory.Length / about.max_memset_size), Waiter.Level.Low))
+                                Waiter.SetText(String.Format("Blok {0} z {1}", i_k1 / about.max_memset_size + k1 + 1, cuts.Count), Waiter.Level.Low);
+                                if (Waiter.SetProgress((int)(i_k1 / about.max_memset_size + k1), cuts.Count, Waiter.Level.Low))
                                 {
                                     Trace.Warning("Operacja wgrywania pamięci została przerwana przez użytkownika");
                                     return new DeviceActionResult(false);
@@ -1142,12 +1141,16 @@ namespace RalraLor
                             return new DeviceActionResult(false);
                         }
 
-                        // A mismatch here only leaves the segment out of total_size. Update still
-                        // carries on to the next segment and reports success.
+                        // A mismatch fails the update, as the programmed segment differs from the file.
                         if ((actual_checksum == utils.CalculateChecksum(segment.bytes)))
                         {
                             total_size += segment.info.length;
                             Trace.Info("Wgrany poprawnie blok " + (i_k + 1));
+                        }
+                        else
+                        {
+                            Trace.Error("Błędna suma kontrolna bloku " + (i_k + 1));
+                            return new DeviceActionResult(false);
                         }
 
                         ++i_k;

@@ -191,6 +191,8 @@ namespace RalraLor
                     st.Write(cbuffer, 0, count);
                     count = sr.Read(cbuffer, 0, 32);
                 }
+                sr.Close();
+                response.Close();
 
                 string localhash = GetMD5HashFromFile(packageFileFullName);
                 string webpagehash = st.ToString();
@@ -203,8 +205,8 @@ namespace RalraLor
                     {
                         WebClient client = new WebClient();
                         // Specify a DownloadFileCompleted handler here...
-                        client.DownloadFileAsync(new Uri(siteAddress + packageName), packageFileFullNameTemp, webpagehash);
                         client.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(Client_DownloadFileCompleted);
+                        client.DownloadFileAsync(new Uri(siteAddress + packageName), packageFileFullNameTemp, webpagehash);
 
                         Trace.Info("Pobieranie nowych wersji oprogramowania...");
                     }

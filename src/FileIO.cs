@@ -95,15 +95,15 @@ namespace RalraLor
         public static MemorySegment[] Load(string path)
         {
             Trace.Debug("Wczytywanie pliku: " + path);
-            if (path.EndsWith(".nex"))
+            if (path.EndsWith(".nex", StringComparison.OrdinalIgnoreCase))
             {
                 return LoadNex(path);
             }
-            else if (path.EndsWith(".hex"))
+            else if (path.EndsWith(".hex", StringComparison.OrdinalIgnoreCase))
             {
                 return LoadHex(path);
             }
-            else if (path.EndsWith(".bin"))
+            else if (path.EndsWith(".bin", StringComparison.OrdinalIgnoreCase))
             {
                 return LoadBin(path);
             }
