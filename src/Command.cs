@@ -96,6 +96,7 @@ namespace RalraLor
         // dane otrzymane podczas oczekiwania
         // podczas oczekiwania na środowisku pracuje Timer, więc używajmy lock
         static MemoryStream unhandledData = null;
+        static readonly object unhandledDataLock = new object();
         static System.Timers.Timer unhandledDataTimer = null;
         static int timerCounter = 0;
 
@@ -190,19 +191,24 @@ namespace RalraLor
 
 
         /// <summary>
-        /// Runs on the timer thread as well as the receive path, hence the lock. After it runs,
-        /// unhandledData is null and the next stray byte creates a new buffer.
+        /// Runs on the timer thread as well as the receive path, hence the lock, which does not
+        /// change with the buffer. After it runs, unhandledData is null and the next stray byte
+        /// creates a new buffer.
         /// </summary>
         static void FlushUnhandledData()
         {
             if (unhandledData != null)
             {
-                MemoryStream lck = null;
+                object lck = null;
                 bool  gotLock = false;
 
                 try
                 {
-                    Monitor.Enter(lck = unhandledData, ref gotLock);
+                    Monitor.Enter(lck = unhandledDataLock, ref gotLock);
+
+                    // the other thread may have flushed it while this one waited for the lock
+                    if (unhandledData == null)
+                        return;
 
                     if (unhandledData.Length > 0)
                     {
@@ -258,9 +264,6 @@ namespace RalraLor
             if (readStatus != Defs.ReadStaus.READ_READING)
             { 
                 // w środowisku pracuje timer, więc używajmy lock
-                if (unhandledData == null)
-                    unhandledData = new MemoryStream();
-
                 if (unhandledDataTimer == null)
                 { 
                     unhandledDataTimer = new System.Timers.Timer();
@@ -274,11 +277,13 @@ namespace RalraLor
                 unhandledDataTimer.Enabled = false;
                 unhandledDataTimer.Enabled = true;
                 
-                MemoryStream lck = null;
+                object lck = null;
                 bool gotLock = false;
                 try
                 { 
-                    Monitor.Enter(lck = unhandledData, ref gotLock );
+                    Monitor.Enter(lck = unhandledDataLock, ref gotLock );
+                    if (unhandledData == null)
+                        unhandledData = new MemoryStream();
                     unhandledData.WriteByte(data);
                 }
                 finally

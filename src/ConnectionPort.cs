@@ -45,7 +45,7 @@ namespace RalraLor
         /// <summary>
         /// Czy port jest otwarty ?
         /// </summary>
-        private bool isOpen;
+        private volatile bool isOpen;
 
         /// <summary>
         /// Dodatkowy procent czekania na odebranie
@@ -190,11 +190,17 @@ namespace RalraLor
 
         /// <summary>
         /// The finalizer routes through Close, which returns at once when the port was never opened
-        /// or is already closed.
+        /// or is already closed. An error of Close must not leave the finalizer thread.
         /// </summary>
         ~ConnectionPort()
         {
-            Close();
+            try
+            {
+                Close();
+            }
+            catch (ConnectionPortException)
+            {
+            }
         }
 
         /// <summary>
@@ -374,16 +380,22 @@ namespace RalraLor
 
             sendEventComplete.Reset();
             // The timer restarts from zero once the send finishes, so LastSendTime measures the
-            // time since the last send ended.
+            // time since the last send ended. A send that throws sets the event too.
             lastSendTimer.Reset();
             data.Position = 0;
-            ProtocolSend(data); 
-            sendEventComplete.Set();
-            lastSendTimer.Start();
+            try
+            {
+                ProtocolSend(data); 
+            }
+            finally
+            {
+                sendEventComplete.Set();
+                lastSendTimer.Start();
+            }
         }
 
         /// <summary>
-        /// Blocks with no timeout until Send sets the event.
+        /// Blocks with no timeout until Send sets the event, also when the send threw.
         /// </summary>
         public void WaitForSendComplete()
         {
@@ -409,6 +421,10 @@ namespace RalraLor
         {
             try
             {
+                // The workers of an earlier opening may still be ending after Close; starting
+                // again now would leave the port open with a worker not started.
+                if (backgroundWorker_receiver.IsBusy || backgroundWorker_connectionRanger.IsBusy)
+                    ThrowInitError("Poprzednie połączenie jest jeszcze zamykane. Spróbuj ponownie za chwilę.");
                 // Command gets the port before ProtocolInit; the workers start only after isOpen
                 // is true, because both loops exit as soon as it is false.
                 Command.SetPort(this);

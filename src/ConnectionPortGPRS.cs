@@ -117,8 +117,8 @@ namespace RalraLor
         {
             try
             {
-                // The stream is passed as the state object to BeginWrite. On failure the event is
-                // not set, so ProtocolSend keeps waiting on it.
+                // The stream is passed as the state object to BeginWrite. On failure the link is
+                // marked for a new connection before the event is set, so ProtocolSend throws.
                 NetworkStream networkStream = (NetworkStream)ar.AsyncState;
 
                 // Zakończ operację wysyłania
@@ -129,6 +129,8 @@ namespace RalraLor
             catch
             {
                 Trace.Error("Nastąpiło nagłe zerwanie połączenia z klientem!");
+                reconnectionNeed();
+                sendEventComplete.Set();
             }
 
         }
@@ -162,9 +164,11 @@ namespace RalraLor
                     {
                         sendEventComplete.Reset();
                         clientStream.BeginWrite(((MemoryStream)data).ToArray(), 0, (int)data.Length, callbackWrite, clientStream);
-                        // Waits with no timeout for OnWriteComplete.
+                        // Waits with no timeout for OnWriteComplete, which sets the event also when
+                        // the write failed; the next pass then throws.
                         sendEventComplete.WaitOne();
-                        break;
+                        if (!connectionNeed)
+                            break;
                     }
                     catch (Exception eea)
                     {

@@ -162,6 +162,24 @@ namespace RalraLor.Tests
         }
 
         [Fact]
+        public void Send_WithNoClient_ThrowsAndDoesNotHoldTheWaitForTheSend()
+        {
+            ConnectionPortGPRS port = new ConnectionPortGPRS();
+            port.IP = System.Net.IPAddress.Loopback;
+            port.Port = Helpers.FreePort();
+            port.Init();
+            try
+            {
+                Assert.Throws<ConnectionPort.ConnectionPortException>(() => port.Send(new MemoryStream(new byte[] { 0x66, 0xAA })));
+                Assert.True(System.Threading.Tasks.Task.Run(() => port.WaitForSendComplete()).Wait(5000));
+            }
+            finally
+            {
+                port.Close();
+            }
+        }
+
+        [Fact]
         public void DoResetAll_LeavesTheNextDiscoveryEmpty()
         {
             using (Bus bus = new Bus())
