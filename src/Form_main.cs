@@ -151,7 +151,8 @@ namespace RalraLor
         private void DeviceXML_DownloadFinishEvent()
         {
             Trace.Info("Odświeżanie listy oprogramowania...");
-            ResetFirmwareList();
+            // the download ends on a pool thread; the list box belongs to the UI thread
+            BeginInvoke(new MethodInvoker(ResetFirmwareList));
         }
 
         /// <summary>
@@ -619,7 +620,7 @@ namespace RalraLor
                 
 
             // This flag sends the write completion to the settings path in onMemoryWriteComplete.
-            // Nothing shown resets it.
+            // The memory viewer's Send button clears it.
             memoryReadIsWritingSettingsToFile = true;
             // As for the read, fast mode goes off in onMemoryWriteComplete when the write started.
             if (!memoryViewer.SendMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, buffer))
@@ -1195,6 +1196,8 @@ namespace RalraLor
         private void button_memoryViewerSend_Click(object sender, EventArgs e)
         {
             button_memoryViewerSend.Enabled = false;
+            // As for the load, the completion goes to the viewer instead of the settings path.
+            memoryReadIsWritingSettingsToFile = false;
             memoryViewer.SendMemory();
         }
 

@@ -19,6 +19,7 @@ namespace RalraLor
 
         private byte[] memoryData;
         private uint address;
+        private uint offset;
         private uint length;
 
         private bcmem_check_t memoryType;
@@ -86,8 +87,8 @@ namespace RalraLor
 
                 // The caller's address is relative to the chosen memory area and is turned into an
                 // absolute address here. The field itself is changed, so GetAddress returns the
-                // absolute value afterwards.
-                address += mem.addr;
+                // absolute value afterwards; offset keeps the relative one for a resend.
+                address = offset + mem.addr;
 
                 // Rejects ranges that end past the area, e.g. area 0x1000 with length 0x100 and
                 // offset 0xF0 with length 0x20 gives 0x1110 > 0x1100. The sum is uint and can wrap
@@ -170,7 +171,7 @@ namespace RalraLor
                             throw new Exception("Błędny typ pamięci");
                     }
 
-                    address += mem.addr;
+                    address = offset + mem.addr;
 
                     if (address + length > mem.addr + mem.length)
                     {
@@ -252,12 +253,13 @@ namespace RalraLor
 
         /// <summary>
         /// Resends the current buffer using the address, length and memory type from the last call.
-        /// The address was already made absolute by the previous run, and it is offset again.
         /// </summary>
         public void SendMemory()
         {
             if (backgroundWorker_memoryWriter.IsBusy || backgroundWorker_memoryReader.IsBusy)
                 return;
+            // a Waiter closed earlier would read as a cancel to the worker
+            Waiter.Reset();
             backgroundWorker_memoryWriter.RunWorkerAsync();
         }
 
@@ -286,7 +288,7 @@ namespace RalraLor
 
             // Fields are set before RunWorkerAsync, so the worker reads the parameters of this
             // request.
-            this.address = address;
+            offset = address;
             length = (uint)memoryData.Length;
             this.memoryType = memoryType;
             backgroundWorker_memoryWriter.RunWorkerAsync();
@@ -317,7 +319,7 @@ namespace RalraLor
             Waiter.ShowUpTo(Waiter.Level.Low);
             Waiter.UseMarquee(false, Waiter.Level.Low);
 
-            this.address = address;
+            offset = address;
             this.length = length;
 
             this.memoryType = memoryType;

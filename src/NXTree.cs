@@ -624,8 +624,8 @@ namespace RalraLor
 
         /// <summary>
         /// If a node with the object's ID already exists, it is reused with its children, for
-        /// example a "brak:" placeholder. It is counted only when its text differs, so re-adding an
-        /// unchanged device keeps the count.
+        /// example a "brak:" placeholder. It is counted only when it was a placeholder, so
+        /// re-adding a device, changed or not, keeps the count.
         /// </summary>
         public void Add(Object obj_to_add, string parent_ID)
         {
@@ -639,7 +639,7 @@ namespace RalraLor
             //znaleziono podający obiekt, może należało do tego parenta
             if (get_node_id(tree.SelectedNode) == get_node_id(obj_to_add))
             {
-                if (get_node_text(tree.SelectedNode) != get_node_text(obj_to_add))
+                if (tree.SelectedNode.Tag == null)
                 {
                     DevicesNumber += 1;
                     Trace.Debug("NXTree: Dodano oczekiwany obiekt:" + obj_to_add.ToString());
@@ -686,18 +686,18 @@ namespace RalraLor
         }
 
         /// <summary>
-        /// Reads the view on the selected tab, since only that page's controls are Visible. A node
-        /// without an object returns null.
+        /// Reads the view on the selected tab, since only that page's controls are Visible. No
+        /// selected node, or a node without an object, returns null.
         /// </summary>
         public Object GetSelectedTreeObject()
         {
             if (tree.Visible)
             {
-                return tree.SelectedNode.Tag;
+                return tree.SelectedNode == null ? null : tree.SelectedNode.Tag;
             }
             else if (sub_tree.Visible)
             {
-                return sub_tree.SelectedNode.Tag;
+                return sub_tree.SelectedNode == null ? null : sub_tree.SelectedNode.Tag;
             }
             else return null;
         }

@@ -134,6 +134,7 @@ namespace RalraLor
                     outBox.SelectionStart = loc;
                     outBox.SelectionLength = outBox.Text.Length - loc;
                     outBox.SelectionColor = Color.Black;
+                    outBox.SelectionFont = outBox.Font;
                     outBox.SelectionBackColor = Color.Khaki;
 
                     loc = outBox.Text.Length;
@@ -141,11 +142,12 @@ namespace RalraLor
                     outBox.SelectionStart = loc;
                     outBox.SelectionLength = outBox.Text.Length - loc;
                     outBox.SelectionColor = str.Color;
+                    outBox.SelectionFont = new Font(outBox.Font, str.FontStyle);
                     outBox.SelectionBackColor = Color.White;
                 }
-                // A fresh list replaces the drained one while the old one is locked; writers that
-                // were waiting on the old lock then add to a list that is no longer painted.
-                unwrittenText = new List<ColoredString>();
+                // The drained list is emptied, not replaced, so writers waiting on its lock add to
+                // the list that is painted next.
+                unwrittenText.Clear();
             }
             // Collapses the selection to the end so later appends are not coloured by the last
             // run, and scrolls to the newest line.
@@ -163,8 +165,8 @@ namespace RalraLor
                 unwrittenTextTimer.Enabled = true;      // Na wszelki wypadek włącz timery 
 
                 // Expects "<X> message": the first three characters become the tag and everything
-                // from index 4 on becomes the text. A string shorter than four characters makes
-                // Substring throw.
+                // from index 4 on becomes the text. A shorter string is padded with spaces.
+                x = (x ?? "").PadRight(4);
                 unwrittenText.Add(new ColoredString(DateTime.Now.Ticks, x.Substring(4), x.Substring(0, 3)));
             }
         }

@@ -188,8 +188,11 @@ namespace RalraLor
 
         public new DialogResult ShowDialog()
         {
+            // After Reset, which every transfer calls before its worker starts, the close flag
+            // stays: a worker that already called Done must still close the dialog.
+            if (!isShown)
+                itsShouldBeClosed = false;
             isShown = true;
-            itsShouldBeClosed = false;
             // Starts compact with all levels hidden; the first refresh sizes the window.
             this.Height = 85;
 

@@ -153,11 +153,40 @@ namespace RalraLor.Tests
                     ShowWaiter(bus);
                     Assert.Equal(false, readError);
                     Assert.Equal(settings, viewer.GetMemory());
+
+                    // the viewer's Send resends the edited buffer to the same place, with no dialog
+                    viewer.SetMemory(0, 0x5A);
+                    writeError = null;
+                    viewer.SendMemory();
+                    Helpers.WaitFor(() => writeError != null, 60000, "ponowny zapis");
+                    Assert.Equal(false, writeError);
+                    Assert.False(viewer.GetMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, (uint)size));
+                    ShowWaiter(bus);
+                    Assert.Equal(0x5A, viewer.GetMemory()[0]);
                 }
                 finally
                 {
                     SynchronizationContext.SetSynchronizationContext(testContext);
                 }
+            }
+        }
+
+        [Fact]
+        public void Waiter_DoneBeforeShowDialog_StillClosesIt()
+        {
+            using (Waiter waiter = Helpers.NewWaiter())
+            using (System.Windows.Forms.Timer timeout = new System.Windows.Forms.Timer { Interval = 10000 })
+            {
+                bool timedOut = false;
+                timeout.Tick += (s, e) => { timedOut = true; Waiter.Done(); };
+                timeout.Start();
+                // a worker that ends before its caller reaches ShowDialog
+                Waiter.Reset();
+                Waiter.Done();
+
+                waiter.ShowDialog();
+
+                Assert.False(timedOut);
             }
         }
 

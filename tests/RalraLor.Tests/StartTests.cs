@@ -21,6 +21,8 @@ namespace RalraLor.Tests
 
                     Assert.Equal("RALRALOR", tree.Nodes[0].Text);
                     Assert.Empty(tree.Nodes[0].Nodes);
+                    // nothing is selected yet, as the context menu's handlers may find
+                    Assert.Null(((NXTree)form.Controls.Find("drzewko", true)[0]).GetSelectedTreeObject());
                     // the firmware check starts 3 s after the start; the splash closes after 3 s too
                     Helpers.WaitFor(() => log.Text.Contains("Sprawdzanie dostępności nowych wersji"), 15000, "linia sprawdzania oprogramowania");
                     Helpers.WaitFor(() => log.Text.Contains("<E>") || log.Text.Contains("Brak nowych"), 15000, "wynik sprawdzania");
