@@ -83,6 +83,7 @@ namespace RalraLor
         private const int TEXT_CAPACITY = 100000;
 
         private RichTextBox outBox;
+        private Font boldFont;
 
         private List<ColoredString> unwrittenText;
         private System.Timers.Timer unwrittenTextTimer;
@@ -90,6 +91,7 @@ namespace RalraLor
         public StringRedir(ref RichTextBox textBox)
         {
             outBox = textBox;
+            boldFont = new Font(outBox.Font, FontStyle.Bold);
             unwrittenText = new List<ColoredString>();
 
             unwrittenTextTimer = new System.Timers.Timer();
@@ -142,7 +144,7 @@ namespace RalraLor
                     outBox.SelectionStart = loc;
                     outBox.SelectionLength = outBox.Text.Length - loc;
                     outBox.SelectionColor = str.Color;
-                    outBox.SelectionFont = new Font(outBox.Font, str.FontStyle);
+                    outBox.SelectionFont = str.FontStyle == FontStyle.Bold ? boldFont : outBox.Font;
                     outBox.SelectionBackColor = Color.White;
                 }
                 // The drained list is emptied, not replaced, so writers waiting on its lock add to
