@@ -302,7 +302,7 @@ namespace RalraLor
             StreamAdd(data);
 
             //zmienna ustawiana na true po otrzymaniu paczki z BL
-            if (data == 0xAA)
+            if (data == EOT_MARKER)
                 sthReceived = true;
         }
 
@@ -493,7 +493,7 @@ namespace RalraLor
 
             unsafe
             {
-                info.type = 0xFE;       //rozpoznanie informacji APP/BL
+                info.type = (byte)DevType.ralraLor;       //rozpoznanie informacji APP/BL
                 info.memory.code.addr = 0;
                 info.memory.code.len = 0;
                 info.memory.code.type = 0;

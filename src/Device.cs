@@ -104,8 +104,8 @@ namespace RalraLor
             {
                 try
                 {
-                    // About 0.13 ms per byte. For example, 200 bytes gives 26 ms.
-                    int time_for_data_len = (int)((13*length) / DIVIDER); // 0.13ms per byte
+                    // About 1.3 ms per byte. For example, 200 bytes gives 260 ms.
+                    int time_for_data_len = (int)((MULTIPLIER*length) / DIVIDER);
 
                     Command.MemGet(updatePort, address, length);
                     List<byte[]> bytes_rxed = Command.Read(time_for_data_len, Defs.Cmds.CMD_MEM_SET);
@@ -1552,10 +1552,10 @@ namespace RalraLor
                 try
                 {
                     /* bez retransmisji i timeoutu - chcemy wysłać to kilka razy i iść dalej - nie obchodzi nas to aż tak bardzo */
-                    for (int i = 0; i < RETRANSMISSIONS_MAX; i++)
+                    for (int i = 0; i < UNLINK_ATTEMPTS; i++)
                     {
                         Command.Link(about.ID, 0x0000);
-                        Command.Wait(200);
+                        Command.Wait(UNLINK_DELAY);
                     }
 
                     Trace.Debug(tmp);
@@ -1811,7 +1811,7 @@ namespace RalraLor
                     return new DeviceActionResult(false);
                 }
 
-                for (int i = 1; i <= RETRANSMISSIONS_MAX; i++)
+                for (int i = 1; i <= MEM_GET_RETRIES; i++)
                 {
                     try
                     {
@@ -1923,7 +1923,7 @@ namespace RalraLor
                     for (int i = 0; i < RESET_ATTEMPTS; ++i)
                     {
                         Command.JmpMain(updatePort);
-                        Command.Wait(100);
+                        Command.Wait(RESET_DELAY);
                     }
                 }
                 catch (Exception ex)
@@ -1956,7 +1956,7 @@ namespace RalraLor
                     for (int i = 0; i < BLOCK_BUS_ATTEMPTS; ++i)
                     {
                         Command.BlockBus(port, busId, block);
-                        Command.Wait(100);
+                        Command.Wait(BLOCK_BUS_DELAY);
                     }
                 }
                 catch (Exception ex)
@@ -1979,7 +1979,7 @@ namespace RalraLor
                 try
                 {
                     Command.Message(updatePort, type, string_to_print);
-                    Command.Wait(100);
+                    Command.Wait(PRINT_DELAY);
                 }
                 catch (Exception ex)
                 {

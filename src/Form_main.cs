@@ -530,7 +530,7 @@ namespace RalraLor
             bool ret = false;
             // Devices whose parent has this ID are switched into fast mode around the transfer and
             // switched back after it.
-            if (sel_dev.about.ID_of_parent == 979986793)
+            if (sel_dev.about.ID_of_parent == Command.ID_PC)
             {
                 ret = true;
                 Command.SetFastMode(true, sel_dev);
@@ -612,7 +612,7 @@ namespace RalraLor
             }
 
             bool ret = false;
-            if (sel_dev.about.ID_of_parent == 979986793)
+            if (sel_dev.about.ID_of_parent == Command.ID_PC)
             {
                 ret = true;
                 Command.SetFastMode(true, sel_dev);

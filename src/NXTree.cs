@@ -131,7 +131,7 @@ namespace RalraLor
                     ram = new Defs.memmap_t()
                 },
                 bl_version = 0x01,
-                id = 0x3A696969,
+                id = Command.ID_PC,
                 max_data_len = 0
             };
             //info
