@@ -65,7 +65,7 @@ namespace RalraLor
         /// <summary>
         /// Wątek sprawdzający połączenie
         /// </summary>
-        private BackgroundWorker backgroundWorker_connectionRanger;
+        private BackgroundWorker backgroundWorker_connectionChecker;
 
 
         /// <summary>
@@ -176,10 +176,10 @@ namespace RalraLor
             backgroundWorker_receiver = new BackgroundWorker();
             backgroundWorker_receiver.DoWork += new DoWorkEventHandler(receiver_DoWork);
 
-            backgroundWorker_connectionRanger = new BackgroundWorker();
-            backgroundWorker_connectionRanger.DoWork += new DoWorkEventHandler(connectionRanger_DoWork);
-            backgroundWorker_connectionRanger.ProgressChanged += new ProgressChangedEventHandler(connectionRanger_ProgressChanged);
-            backgroundWorker_connectionRanger.WorkerReportsProgress = true;
+            backgroundWorker_connectionChecker = new BackgroundWorker();
+            backgroundWorker_connectionChecker.DoWork += new DoWorkEventHandler(connectionChecker_DoWork);
+            backgroundWorker_connectionChecker.ProgressChanged += new ProgressChangedEventHandler(connectionChecker_ProgressChanged);
+            backgroundWorker_connectionChecker.WorkerReportsProgress = true;
 
             lastSendTimer = new Stopwatch();
             lastSendTimer.Reset();
@@ -300,7 +300,7 @@ namespace RalraLor
         /// Polls ProtocolIsConnected every 100 ms and reports only transitions. The first report
         /// comes when the link first reads as connected, because the stored state starts as false.
         /// </summary>
-        void connectionRanger_DoWork(object sender, DoWorkEventArgs e)
+        void connectionChecker_DoWork(object sender, DoWorkEventArgs e)
         {
             bool connected_old = false;
 
@@ -311,14 +311,14 @@ namespace RalraLor
                     // Flipping the stored state is enough, since it differs from the current
                     // reading.
                     connected_old = !connected_old;
-                    backgroundWorker_connectionRanger.ReportProgress(0, connected_old);
+                    backgroundWorker_connectionChecker.ReportProgress(0, connected_old);
                 }
 
                 Thread.Sleep(100);
             }
         }
 
-        void connectionRanger_ProgressChanged(object sender, ProgressChangedEventArgs e)
+        void connectionChecker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
             bool isConnected = (bool)e.UserState;
 
@@ -423,7 +423,7 @@ namespace RalraLor
             {
                 // The workers of an earlier opening may still be ending after Close; starting
                 // again now would leave the port open with a worker not started.
-                if (backgroundWorker_receiver.IsBusy || backgroundWorker_connectionRanger.IsBusy)
+                if (backgroundWorker_receiver.IsBusy || backgroundWorker_connectionChecker.IsBusy)
                     ThrowInitError("Poprzednie połączenie jest jeszcze zamykane. Spróbuj ponownie za chwilę.");
                 // Command gets the port before ProtocolInit; the workers start only after isOpen
                 // is true, because both loops exit as soon as it is false.
@@ -431,7 +431,7 @@ namespace RalraLor
                 ProtocolInit();
                 this.isOpen = true;
                 backgroundWorker_receiver.RunWorkerAsync();
-                backgroundWorker_connectionRanger.RunWorkerAsync();
+                backgroundWorker_connectionChecker.RunWorkerAsync();
             }
             catch (Exception eea)
             {

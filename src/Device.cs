@@ -112,12 +112,12 @@ namespace RalraLor
                     byte[] byte_stream = bytes_rxed[0];
 
                     GCHandle data_pinned_handle = GCHandle.Alloc(byte_stream, GCHandleType.Pinned);
-                    Defs.cmd_mem_set_t owner = (Defs.cmd_mem_set_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_mem_set_t));
+                    Defs.cmd_mem_set_t mem_set_head = (Defs.cmd_mem_set_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_mem_set_t));
                     data_pinned_handle.Free();
 
                     // The reply starts with a cmd_mem_set_t header. Only the bytes after the
                     // header are the memory data.
-                    for (int j = Marshal.SizeOf(owner); j < byte_stream.Length; j++)
+                    for (int j = Marshal.SizeOf(mem_set_head); j < byte_stream.Length; j++)
                     {
                         memory_stream.WriteByte(byte_stream[j]);
                     }
@@ -191,12 +191,12 @@ namespace RalraLor
                             byte[] byte_stream = bytes_rxed[0];
 
                             GCHandle data_pinned_handle = GCHandle.Alloc(byte_stream, GCHandleType.Pinned);
-                            Defs.cmd_mem_chk_t owner_2 = (Defs.cmd_mem_chk_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_mem_chk_t));
+                            Defs.cmd_mem_chk_t mem_chk = (Defs.cmd_mem_chk_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_mem_chk_t));
                             data_pinned_handle.Free();
 
-                            if (owner_2.checksum != algSum)
+                            if (mem_chk.checksum != algSum)
                             {
-                                Trace.Debug("Błąd checksumy. Oczekiwano: 0x" + algSum.ToString("X2") + " przyszło: 0x" + owner_2.checksum.ToString("X2"));
+                                Trace.Debug("Błąd checksumy. Oczekiwano: 0x" + algSum.ToString("X2") + " przyszło: 0x" + mem_chk.checksum.ToString("X2"));
                                 break;
                             }
 
@@ -241,12 +241,12 @@ namespace RalraLor
                     byte[] byte_stream = bytes_rxed[0];
 
                     GCHandle data_pinned_handle = GCHandle.Alloc(byte_stream, GCHandleType.Pinned);
-                    Defs.cmd_mem_chk_t owner_2 = (Defs.cmd_mem_chk_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_mem_chk_t));
+                    Defs.cmd_mem_chk_t mem_chk = (Defs.cmd_mem_chk_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_mem_chk_t));
                     data_pinned_handle.Free();
 
-                    if (owner_2.checksum != segment.GetChecksum())
+                    if (mem_chk.checksum != segment.GetChecksum())
                     {
-                        Trace.Debug("Błąd checksumy; odebrano:" + owner_2.checksum + "; oczekiwano:" + segment.GetChecksum());
+                        Trace.Debug("Błąd checksumy; odebrano:" + mem_chk.checksum + "; oczekiwano:" + segment.GetChecksum());
                         Trace.Debug("Segment zapisany z błędem.");
                     }
                     else
@@ -284,10 +284,10 @@ namespace RalraLor
                     byte[] byte_stream = bytes_rxed[0];
 
                     GCHandle data_pinned_handle = GCHandle.Alloc(byte_stream, GCHandleType.Pinned);
-                    Defs.cmd_mem_chk_t owner = (Defs.cmd_mem_chk_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_mem_chk_t));
+                    Defs.cmd_mem_chk_t mem_chk = (Defs.cmd_mem_chk_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_mem_chk_t));
                     data_pinned_handle.Free();
                                         
-                    checksumFromDevice = owner.checksum;
+                    checksumFromDevice = mem_chk.checksum;
                 }
                 catch (Exception ex)
                 {
@@ -375,8 +375,8 @@ namespace RalraLor
                 else
                     actual_size_to_read = (uint)(length - i);
 
-                byte[] receieved_data = null;
-                bool is_success = MemGet(updatePort, (address + (uint)i), actual_size_to_read, out receieved_data);
+                byte[] received_data = null;
+                bool is_success = MemGet(updatePort, (address + (uint)i), actual_size_to_read, out received_data);
 
                 if (!is_success)
                 {
@@ -384,7 +384,7 @@ namespace RalraLor
                     memory = null;
                     return false;
                 }
-                tmp_memory_stream.Write(receieved_data, 0, receieved_data.Length);
+                tmp_memory_stream.Write(received_data, 0, received_data.Length);
             }
             memory = tmp_memory_stream.ToArray();
             return true;
@@ -528,10 +528,10 @@ namespace RalraLor
 
                         /* skopiuj odebrane niezmienne właściwości urządzenia do struktury publicznej;*/
                         GCHandle data_pinned_handle = GCHandle.Alloc(byte_stream, GCHandleType.Pinned);
-                        Defs.cmd_info_t owner = (Defs.cmd_info_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_info_t));
+                        Defs.cmd_info_t cmd_info = (Defs.cmd_info_t)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(Defs.cmd_info_t));
                         data_pinned_handle.Free();
 
-                        if (owner.id == about.ID)
+                        if (cmd_info.id == about.ID)
                         {
                             success = true;
                             break;
@@ -641,24 +641,22 @@ namespace RalraLor
             /// </summary>
             public DeviceActionResult GetMemory(uint address, uint length, out byte[] memory)
             {
-                string tmp = "";
+                string action_string = String.Format("GetMemory; {0}B@0x{1:X}; ", length, address);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("GetMemory; {0}B@0x{1:X}; ", length, address);
-                tmp = actions_head_string + tmp;
-
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
                 memory = null;
 
                 if (!utils.IsAddressCorrect(address, length))
                 {
-                    Trace.Error(tmp + "Urządzenie nie udostępnia takiego zakresu pamięci");
+                    Trace.Error(action_string + "Urządzenie nie udostępnia takiego zakresu pamięci");
                     return new DeviceActionResult(false);
                 }
 
                 if (!actions.LinkIfNeeded().success)
                 {
-                    Trace.Error(tmp);
+                    Trace.Error(action_string);
                     return new DeviceActionResult(false);
                 }
 
@@ -677,7 +675,7 @@ namespace RalraLor
                     byte[] memory_interim = null;
                     if (!actions.MemGet((uint)(address + i), actual_size_to_read, out memory_interim).success)
                     {
-                        Trace.Error(tmp);
+                        Trace.Error(action_string);
                         return new DeviceActionResult(false);
                     }
 
@@ -697,19 +695,19 @@ namespace RalraLor
                 byte checksum;
                 if (!actions.GetChecksum(address, (uint)memory_stream.Length, out checksum).success)
                 {
-                    Trace.Error(tmp);
+                    Trace.Error(action_string);
                     return new DeviceActionResult(false);
                 }
 
                 if (checksum != utils.CalculateChecksum(memory_stream.ToArray()))
                 {
-                    Trace.Error(tmp + "Błąd CRC całego bloku(pomimo udanych etapów cząstkowych)");
+                    Trace.Error(action_string + "Błąd CRC całego bloku(pomimo udanych etapów cząstkowych)");
                     return new DeviceActionResult(false);
                 }
 
                 memory = memory_stream.ToArray();
 
-                Trace.Debug(tmp + "OK");
+                Trace.Debug(action_string + "OK");
                 return new DeviceActionResult(true);
             }
 
@@ -721,28 +719,26 @@ namespace RalraLor
             /// </summary>
             public DeviceActionResult MoveMemory(uint dst_address_, uint src_address_, uint length_, byte expected_crc_)
             {
-                string tmp = "";
+                string action_string = String.Format("MemMove; {0}B@0x{1:X} -> 0x{2:X}; ", length_, src_address_, dst_address_);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("MemMove; {0}B@0x{1:X} -> 0x{2:X}; ", length_, src_address_, dst_address_);
-                tmp = actions_head_string + tmp;
-
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
                 if (!utils.IsAddressCorrect(dst_address_, length_))
                 {
-                    Trace.Error(tmp + "Urządzenie nie udostępnia takiego zakresu pamięci docelowej");
+                    Trace.Error(action_string + "Urządzenie nie udostępnia takiego zakresu pamięci docelowej");
                     return new DeviceActionResult(false);
                 }
 
                 if (!utils.IsAddressCorrect(src_address_, length_))
                 {
-                    Trace.Error(tmp + "Urządzenie nie udostępnia takiego zakresu pamięci źródłowej");
+                    Trace.Error(action_string + "Urządzenie nie udostępnia takiego zakresu pamięci źródłowej");
                     return new DeviceActionResult(false);
                 }
 
                 if (!actions.LinkIfNeeded().success)
                 {
-                    Trace.Error(tmp);
+                    Trace.Error(action_string);
                     return new DeviceActionResult(false);
                 }
 
@@ -754,28 +750,28 @@ namespace RalraLor
 
                     if (!actions.MemMove(dst_address_, src_address_, length_).success)
                     {
-                        Trace.Error(tmp);
+                        Trace.Error(action_string);
                         return new DeviceActionResult(false);
                     }
 
                     byte actual_checksum;
                     if (!actions.GetChecksum(dst_address_, length_, out actual_checksum).success)
                     {
-                        Trace.Error(tmp);
+                        Trace.Error(action_string);
                         return new DeviceActionResult(false);
                     }
 
                     if (actual_checksum == expected_crc_)
                     {
-                        Trace.Debug(tmp + "OK");
+                        Trace.Debug(action_string + "OK");
                         return new DeviceActionResult(true);
                     }
                     else
-                        Trace.Warning(tmp + "Błąd przesuwania pamięci, próba " + (i + 1));
+                        Trace.Warning(action_string + "Błąd przesuwania pamięci, próba " + (i + 1));
 
                 }
 
-                Trace.Error(tmp);
+                Trace.Error(action_string);
                 return new DeviceActionResult(false);
 
             }
@@ -788,31 +784,29 @@ namespace RalraLor
             /// </summary>
             public DeviceActionResult SetMemory(uint address, byte[] memory, bool isFirmwareUpdate)
             {
-                string tmp = "";
+                string action_string = String.Format("SetMemory; {0}B@0x{1:X}; ", memory.Length, address);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("SetMemory; {0}B@0x{1:X}; ", memory.Length, address);
-                tmp = actions_head_string + tmp;
-
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
                 if (!utils.IsAddressCorrect(address, (uint)memory.Length))
                 {
-                    Trace.Error(tmp + "Urządzenie nie udostępnia takiego zakresu pamięci");
+                    Trace.Error(action_string + "Urządzenie nie udostępnia takiego zakresu pamięci");
                     return new DeviceActionResult(false);
                 }
 
                 if (!actions.LinkIfNeeded().success)
                 {
-                    Trace.Error(tmp);
+                    Trace.Error(action_string);
                     return new DeviceActionResult(false);
                 }
 
                 if (utils.FindMemoryType(address) as CodeMemoryInfo != null)
                 {
-                    Trace.Debug(tmp + "Niezbędne wykasowanie pamięci");
+                    Trace.Debug(action_string + "Niezbędne wykasowanie pamięci");
                     if (!actions.EraseCode(address, (uint)memory.Length).success)
                     {
-                        Trace.Error(tmp);
+                        Trace.Error(action_string);
                         return new DeviceActionResult(false);
                     }
                 }
@@ -874,7 +868,7 @@ namespace RalraLor
                     clustered.Add(one_cluster);
 
                 /***** zapisywanie do ramu *****/
-                uint i_k1 = 0;
+                uint cluster_offset = 0;
                 foreach (List<byte[]> one_big_cluster in clustered)
                 {
                     System.IO.MemoryStream joined_slices = new System.IO.MemoryStream();
@@ -891,25 +885,25 @@ namespace RalraLor
 
                         uint size_of_joined_slices = 0;
                         uint size_of_last_slice = 0;
-                        uint k1 = 0;
+                        uint slice_in_cluster = 0;
                         foreach (byte[] buf_to_send in one_big_cluster)
                         {
                             if (!isFirmwareUpdate)
                             {
-                                Waiter.SetText(String.Format("Blok {0} z {1}", i_k1 / about.max_memset_size + k1 + 1, cuts.Count), Waiter.Level.Low);
-                                if (Waiter.SetProgress((int)(i_k1 / about.max_memset_size + k1), cuts.Count, Waiter.Level.Low))
+                                Waiter.SetText(String.Format("Blok {0} z {1}", cluster_offset / about.max_memset_size + slice_in_cluster + 1, cuts.Count), Waiter.Level.Low);
+                                if (Waiter.SetProgress((int)(cluster_offset / about.max_memset_size + slice_in_cluster), cuts.Count, Waiter.Level.Low))
                                 {
                                     Trace.Warning("Operacja wgrywania pamięci została przerwana przez użytkownika");
                                     return new DeviceActionResult(false);
                                 }
                             }
 
-                            k1++;
+                            slice_in_cluster++;
 
                             /* wysyłanie darmozjada */
-                            if (!actions.MemSet(address + i_k1 + size_of_joined_slices, buf_to_send).success)
+                            if (!actions.MemSet(address + cluster_offset + size_of_joined_slices, buf_to_send).success)
                             {
-                                Trace.Error(tmp);
+                                Trace.Error(action_string);
                                 return new DeviceActionResult(false);
                             }
 
@@ -925,16 +919,16 @@ namespace RalraLor
                         // read back.
                         Command.Wait(utils.GetInterfaceTransferTimeFromPC(size_of_last_slice));
 
-                        if (!actions.GetChecksum(address + i_k1, size_of_joined_slices, out actual_checksum).success)
+                        if (!actions.GetChecksum(address + cluster_offset, size_of_joined_slices, out actual_checksum).success)
                         {
-                            Trace.Error(tmp);
+                            Trace.Error(action_string);
                             return new DeviceActionResult(false);
                         }
 
                         expected_checksum = utils.CalculateChecksum(joined_slices.ToArray());
                         if (actual_checksum != expected_checksum)
                         {
-                            Trace.Warning(tmp + String.Format("Nie udało się ustawić pamięci zgodnie z oczekiwaną sumą kontrolną ({0})", expected_checksum));
+                            Trace.Warning(action_string + String.Format("Nie udało się ustawić pamięci zgodnie z oczekiwaną sumą kontrolną ({0})", expected_checksum));
                             // From the third failed attempt onward the connection is restarted
                             // before each retry.
                             if (local_retry_counter >= SET_MEMORY_RETRIES_WITH_NO_RECONNECTION)
@@ -947,19 +941,19 @@ namespace RalraLor
 
                     if (actual_checksum != expected_checksum)
                     {
-                        Trace.Error(tmp + "Nie udało się poprawnie ustawić klastra danych, pomimo retransmisji");
+                        Trace.Error(action_string + "Nie udało się poprawnie ustawić klastra danych, pomimo retransmisji");
                         return new DeviceActionResult(false);
                     }
 
                     if (isFirmwareUpdate)
                     {
-                        Trace.Debug(tmp + String.Format("Klaster {0}B@0x{1:X} ma poprawne CRC", joined_slices.Length, address + i_k1));
-                        i_k1 += (uint)joined_slices.Length;
-                        Waiter.SetProgress((int)i_k1, memory.Length, Waiter.Level.High);
+                        Trace.Debug(action_string + String.Format("Klaster {0}B@0x{1:X} ma poprawne CRC", joined_slices.Length, address + cluster_offset));
+                        cluster_offset += (uint)joined_slices.Length;
+                        Waiter.SetProgress((int)cluster_offset, memory.Length, Waiter.Level.High);
                     }
                     else
                     {
-                        i_k1 += (uint)joined_slices.Length;
+                        cluster_offset += (uint)joined_slices.Length;
                     }
                 }
 
@@ -970,12 +964,12 @@ namespace RalraLor
                     byte actual_checksum;
                     if (!actions.GetChecksum(address, (uint)memory.Length, out actual_checksum).success)
                     {
-                        Trace.Error(tmp);
+                        Trace.Error(action_string);
                         return new DeviceActionResult(false);
                     }
                     if (actual_checksum != utils.CalculateChecksum(memory))
                     {
-                        Trace.Error(tmp + "Błąd CRC całego bloku (pomimo udanych etapów cząstkowych)");
+                        Trace.Error(action_string + "Błąd CRC całego bloku (pomimo udanych etapów cząstkowych)");
                         return new DeviceActionResult(false);
                     }
                 }
@@ -990,7 +984,7 @@ namespace RalraLor
                 }
 
 
-                Trace.Debug(tmp + "OK");
+                Trace.Debug(action_string + "OK");
                 return new DeviceActionResult(true);
             }
 
@@ -1004,8 +998,7 @@ namespace RalraLor
             {
                 Waiter.ShowUpTo(Waiter.Level.Middle);
                 Waiter.UseMarquee(true, Waiter.Level.Middle);
-                string status_string = "";
-                status_string = String.Format("Aktualizacja: {0} (plików: {1})",
+                string status_string = String.Format("Aktualizacja: {0} (plików: {1})",
                     device.about.name,
                     device.GetUpgradeQueue().Count
                     );
@@ -1077,11 +1070,11 @@ namespace RalraLor
                     timer.Reset();
                     timer.Start();
 
-                    int i_k = 0;
-                    int size_k = segments.Length;
+                    int segment_number = 0;
+                    int segments_count = segments.Length;
                     foreach (MemorySegment segment in segments)
                     {
-                        Trace.Debug(String.Format("Wgrywanie segmentu {0} z {1}", i_k + 1, size_k));
+                        Trace.Debug(String.Format("Wgrywanie segmentu {0} z {1}", segment_number + 1, segments_count));
 
                         uint effective_address = segment.info.addr;
 
@@ -1101,9 +1094,9 @@ namespace RalraLor
                             // first_page_after_mode = true adds one order to the progress count
                             // for the first page that follows. is_last_page = false makes the
                             // progress show numbered blocks.
-                            if (!SetMemoryUsingRAMSwap(effective_address, stream.ToArray(), true, false, i_k, size_k).success)
+                            if (!SetMemoryUsingRAMSwap(effective_address, stream.ToArray(), true, false, segment_number, segments_count).success)
                             {
-                                Trace.Error("Błąd przesuwania bloku " + (i_k + 1));
+                                Trace.Error("Błąd przesuwania bloku " + (segment_number + 1));
                                 return new DeviceActionResult(false);
                             }
 
@@ -1114,7 +1107,7 @@ namespace RalraLor
 
                             // is_last_page = true skips the order counting and shows "last block"
                             // text with a moving progress indicator instead.
-                            if (!SetMemoryUsingRAMSwap(effective_address, stream.ToArray(), true, true, i_k, size_k).success)
+                            if (!SetMemoryUsingRAMSwap(effective_address, stream.ToArray(), true, true, segment_number, segments_count).success)
                             {
                                 Trace.Error("Błąd przesuwania pierwszej strony bloku");
                                 return new DeviceActionResult(false);
@@ -1122,7 +1115,7 @@ namespace RalraLor
                         }
                         else
                         {
-                            if (!SetMemoryUsingRAMSwap(effective_address, segment.bytes, false, false, i_k, size_k).success)
+                            if (!SetMemoryUsingRAMSwap(effective_address, segment.bytes, false, false, segment_number, segments_count).success)
                             {
                                 Trace.Error("Błąd przesuwania bloku");
                                 return new DeviceActionResult(false);
@@ -1145,15 +1138,15 @@ namespace RalraLor
                         if ((actual_checksum == utils.CalculateChecksum(segment.bytes)))
                         {
                             total_size += segment.info.length;
-                            Trace.Info("Wgrany poprawnie blok " + (i_k + 1));
+                            Trace.Info("Wgrany poprawnie blok " + (segment_number + 1));
                         }
                         else
                         {
-                            Trace.Error("Błędna suma kontrolna bloku " + (i_k + 1));
+                            Trace.Error("Błędna suma kontrolna bloku " + (segment_number + 1));
                             return new DeviceActionResult(false);
                         }
 
-                        ++i_k;
+                        ++segment_number;
                     }
                     timer.Stop();
 
@@ -1189,16 +1182,14 @@ namespace RalraLor
             /// </summary>
             private DeviceActionResult SetMemoryUsingRAMSwap(uint dst_addr_, byte[] data_to_set_, bool first_page_after_mode, bool is_last_page, int segment_number, int segments_count)
             {
-                string tmp = "";
+                string action_string = String.Format("MemorySetUsingRAMSwap; {0}B -> 0x{1:X}; ", data_to_set_.Length, dst_addr_);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("MemorySetUsingRAMSwap; {0}B -> 0x{1:X}; ", data_to_set_.Length, dst_addr_);
-                tmp = actions_head_string + tmp;
-
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
                 if (!utils.IsAddressCorrect(dst_addr_, (uint)data_to_set_.Length))
                 {
-                    Trace.Error(tmp + "Urządzenie nie udostępnia takiego zakresu pamięci docelowej");
+                    Trace.Error(action_string + "Urządzenie nie udostępnia takiego zakresu pamięci docelowej");
                     return new DeviceActionResult(false);
                 }
 
@@ -1287,16 +1278,16 @@ namespace RalraLor
                             real_size_to_move = expected_size_to_move - local_counter;
                         }
 
-                        string tmp2 = "Kopiowanie " + real_size_to_move + "B do pamięci RAM";
+                        string step_text = "Kopiowanie " + real_size_to_move + "B do pamięci RAM";
                         if (real_size_to_move > SET_MEMORY_CHK_AFTER)
                         {
-                            Waiter.SetText(tmp2, Waiter.Level.High);
+                            Waiter.SetText(step_text, Waiter.Level.High);
                             Waiter.ShowUpTo(Waiter.Level.High);
                         }
                         else
                             Waiter.ShowUpTo(Waiter.Level.Middle);
 
-                        Trace.Debug(tmp + tmp2);
+                        Trace.Debug(action_string + step_text);
                         System.IO.MemoryStream file_dst_preconditioned = new System.IO.MemoryStream();
                         // The last page-rounded chunk can run past the end of data_to_set_. The
                         // missing bytes are written as 0xFF, the value an erased cell has, so the
@@ -1322,19 +1313,19 @@ namespace RalraLor
                         // on the High level.
                         if (!SetMemory(about.mem_ram.addr, file_dst_preconditioned.ToArray(), true).success)
                         {
-                            Trace.Error(tmp);
+                            Trace.Error(action_string);
                             return new DeviceActionResult(false);
                         }
 
-                        tmp2 = "Przenoszenie " + real_size_to_move + "B z pamięci RAM do pamięci kodu";
-                        Waiter.SetText(tmp2, Waiter.Level.High);
-                        Trace.Debug(tmp + tmp2);
+                        step_text = "Przenoszenie " + real_size_to_move + "B z pamięci RAM do pamięci kodu";
+                        Waiter.SetText(step_text, Waiter.Level.High);
+                        Trace.Debug(action_string + step_text);
 
                         // The expected CRC is taken from the padded buffer, not from data_to_set_,
                         // because the move always covers whole pages.
                         if (!MoveMemory(dst_addr_ + local_counter, about.mem_ram.addr, real_size_to_move, utils.CalculateChecksum(file_dst_preconditioned.ToArray())).success)
                         {
-                            Trace.Error(tmp);
+                            Trace.Error(action_string);
                             return new DeviceActionResult(false);
                         }
 
@@ -1348,23 +1339,23 @@ namespace RalraLor
                     // be compared with the CRC of data_to_set_.
                     if (!actions.GetChecksum(dst_addr_, (uint)data_to_set_.Length, out actual_checksum).success)
                     {
-                        Trace.Error(tmp);
+                        Trace.Error(action_string);
                         return new DeviceActionResult(false);
                     }
 
                     if (actual_checksum == utils.CalculateChecksum(data_to_set_))
                     {
-                        Trace.Debug(tmp + "OK");
+                        Trace.Debug(action_string + "OK");
                         return new DeviceActionResult(true);
                     }
                     else
                     {
-                        Trace.Warning(tmp + "Suma kontrolna inna niż oczekiwana przy próbie " + (i + 1));
+                        Trace.Warning(action_string + "Suma kontrolna inna niż oczekiwana przy próbie " + (i + 1));
                     }
 
                 }
 
-                Trace.Error(tmp);
+                Trace.Error(action_string);
                 return new DeviceActionResult(false);
             }
 
@@ -1435,16 +1426,15 @@ namespace RalraLor
             /// </summary>
             public DeviceActionResult LinkIfNeeded()
             {
-                string tmp = "";
-                tmp = String.Format("LinkIfNeeded; ID{0}", about.ID);
-                tmp = actions_head_string + tmp;
+                string action_string = String.Format("LinkIfNeeded; ID{0}", about.ID);
+                action_string = actions_head_string + action_string;
                 if(port == 0)
                 {
                     return Link(getFreePort());
                 }
                 else
                 {
-                    Trace.Debug(tmp + "Linkowanie nie jest konieczne - urzadzenie zalinkowane na porcie " + port);
+                    Trace.Debug(action_string + "Linkowanie nie jest konieczne - urzadzenie zalinkowane na porcie " + port);
                     return new DeviceActionResult(true);
                 }
             }
@@ -1494,12 +1484,10 @@ namespace RalraLor
 
             private DeviceActionResult Link(ushort updatePort)
             {
-                string tmp = "";
+                string action_string = String.Format("Link; ID{0}@port{1}; ", about.ID, updatePort);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("Link; ID{0}@port{1}; ", about.ID, updatePort);
-                tmp = actions_head_string + tmp;
-
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
                 if (updatePort != 0)
                 {
@@ -1512,26 +1500,26 @@ namespace RalraLor
                             Command.Wait(LINK_TIME_BEFORE_INFO);            /* czas w ms do rozpoczęcia odpowiedzi przez nowe urządzenie na porcie port */
                             Command.Info(updatePort);
 
-                            Defs.cmd_info_t owner = doWaitFor_CMD_INFO(LINK_TIMEOUT_FOR_INFO);
+                            Defs.cmd_info_t cmd_info = doWaitFor_CMD_INFO(LINK_TIMEOUT_FOR_INFO);
 
                             // Accepts the port only when the CMD_INFO reply carries this device's
                             // id. Replies from other devices are dropped and the link is tried
                             // again.
-                            if (owner.id == about.ID)
+                            if (cmd_info.id == about.ID)
                             {
                                 this.port = updatePort;
-                                Trace.Debug(tmp);
+                                Trace.Debug(action_string);
                                 return new DeviceActionResult(true);
                             }
                         }
                         catch (Exception ex)
                         {
-                            Trace.Debug(tmp + ex.Message);
+                            Trace.Debug(action_string + ex.Message);
                             Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                             continue;
                         }
                     }
-                    Trace.Error(tmp);
+                    Trace.Error(action_string);
                     return new DeviceActionResult(false);
                 }
                 else  /* unlink */
@@ -1542,12 +1530,10 @@ namespace RalraLor
 
             public DeviceActionResult Unlink()
             {
-                string tmp = "";
+                string action_string = String.Format("UNLink; ID{0}; ", about.ID);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("UNLink; ID{0}; ", about.ID);
-                tmp = actions_head_string + tmp;
-
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
                 try
                 {
@@ -1558,16 +1544,16 @@ namespace RalraLor
                         Command.Wait(UNLINK_DELAY);
                     }
 
-                    Trace.Debug(tmp);
+                    Trace.Debug(action_string);
                     port = 0;
                     return new DeviceActionResult(true);
                 }
                 catch (Exception ex)
                 {
-                    Trace.Debug(tmp + ex.Message);
+                    Trace.Debug(action_string + ex.Message);
                     Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                 }
-                Trace.Error(tmp);
+                Trace.Error(action_string);
                 return new DeviceActionResult(false);
             }
 
@@ -1617,18 +1603,16 @@ namespace RalraLor
 
             private DeviceActionResult EraseCode(ushort updatePort, uint address, uint length)
             {
-                string tmp = "";
+                string action_string = String.Format("EraseCode; port{0}; {1}B@0x{2:X}; ", updatePort, length, address);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("EraseCode; port{0}; {1}B@0x{2:X}; ", updatePort, length, address);
-                tmp = actions_head_string + tmp;
+                Trace.Debug(action_string);
 
-                Trace.Debug(tmp);
-
-                if (!isDeviceLinkedUniquely(tmp))
+                if (!isDeviceLinkedUniquely(action_string))
                 {
                         return new DeviceActionResult(false);
                 }
-                if (!isAddressAndLengthInDeviceRange(address, length, tmp))
+                if (!isAddressAndLengthInDeviceRange(address, length, action_string))
                 {
                         return new DeviceActionResult(false);
                 }
@@ -1636,7 +1620,7 @@ namespace RalraLor
                 /* poprawna operacja może dotyczyć TYLKO pamięci kodu!!! */
                 if (utils.FindMemoryType(address) as CodeMemoryInfo == null)
                 {
-                    Trace.Error(tmp + "Wybrana pamięć nie jest pamięcią kodu");
+                    Trace.Error(action_string + "Wybrana pamięć nie jest pamięcią kodu");
                     return new DeviceActionResult(false);
                 }
 
@@ -1661,42 +1645,40 @@ namespace RalraLor
 
                         if (actual_checksum != expected_checksum)
                         {
-                            Trace.Debug(tmp + " Zła suma kontrolna kasowanej pamięci (próba " + i + "/" + ERASE_CODE_RETRIES + ")");
+                            Trace.Debug(action_string + " Zła suma kontrolna kasowanej pamięci (próba " + i + "/" + ERASE_CODE_RETRIES + ")");
                         }
                         else
                         {
-                            Trace.Debug(tmp);
+                            Trace.Debug(action_string);
                             return new DeviceActionResult(true);
                         }
                     }
                     catch (Exception ex)
                     {
-                        Trace.Debug(tmp + ex.Message);
+                        Trace.Debug(action_string + ex.Message);
                         Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                         break;
                     }
                 }
-                Trace.Error(tmp);
+                Trace.Error(action_string);
                 return new DeviceActionResult(false);
             }
 
             private DeviceActionResult GetChecksum(ushort updatePort, uint address, uint length, out byte checksum)
             {
-                string tmp = "";
+                string action_string = String.Format("GetChecksum; port{0}; {1}B@0x{2:X}; ", updatePort, length, address);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("GetChecksum; port{0}; {1}B@0x{2:X}; ", updatePort, length, address);
-                tmp = actions_head_string + tmp;
-
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
                 // The out value is set before any return. Callers must check success and not rely
                 // on this byte.
                 checksum = 0x45;
 
-                if (!isDeviceLinkedUniquely(tmp))
+                if (!isDeviceLinkedUniquely(action_string))
                 {
                     return new DeviceActionResult(false);
                 }
-                if (!isAddressAndLengthInDeviceRange(address, length, tmp))
+                if (!isAddressAndLengthInDeviceRange(address, length, action_string))
                 {
                     return new DeviceActionResult(false);
                 }
@@ -1716,46 +1698,44 @@ namespace RalraLor
                         // to an earlier request, is ignored, and the request is sent again.
                         if (checksumData.addr != address || checksumData.len != length)
                         {
-                            Trace.Debug(tmp + "Odpowiedź na memchk ma nieoczekiwane parametry; zignorowano");
+                            Trace.Debug(action_string + "Odpowiedź na memchk ma nieoczekiwane parametry; zignorowano");
                             continue;
                         }
 
                         checksum = checksumData.checksum;
-                        Trace.Debug(tmp + "chk:" + checksum);
+                        Trace.Debug(action_string + "chk:" + checksum);
                         return new DeviceActionResult(true);
                     }
                     catch (Exception ex)
                     {
-                        Trace.Debug(tmp + ex.Message);
+                        Trace.Debug(action_string + ex.Message);
                         Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                         continue;
                     }
                 }
-                Trace.Error(tmp);
+                Trace.Error(action_string);
                 return new DeviceActionResult(false);
             }
 
             private DeviceActionResult MemSet(ushort updatePort, uint address, byte[] memory)
             {
-                string tmp = "";
+                string action_string = String.Format("MemSet; port{0}; {1}B@0x{2:X}; ", updatePort, memory.Length, address);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("MemSet; port{0}; {1}B@0x{2:X}; ", updatePort, memory.Length, address);
-                tmp = actions_head_string + tmp;
+                Trace.Debug(action_string);
 
-                Trace.Debug(tmp);
-
-                if (!isDeviceLinkedUniquely(tmp))
+                if (!isDeviceLinkedUniquely(action_string))
                 {
                     return new DeviceActionResult(false);
                 }
-                if (!isAddressAndLengthInDeviceRange(address, (uint)memory.Length, tmp))
+                if (!isAddressAndLengthInDeviceRange(address, (uint)memory.Length, action_string))
                 {
                     return new DeviceActionResult(false);
                 }
 
                 if (about.max_memset_size < memory.Length)
                 {
-                    Trace.Error(tmp + "Dane zbyt długie dla bufora urządzenia (" + about.max_memset_size + "B)");
+                    Trace.Error(action_string + "Dane zbyt długie dla bufora urządzenia (" + about.max_memset_size + "B)");
                     return new DeviceActionResult(false);
                 }
 
@@ -1769,45 +1749,43 @@ namespace RalraLor
                         Command.MemSet(updatePort, address, memory);
                         Command.Wait((int)utils.GetMemoryWriteTime(address, (uint)memory.Length));
 
-                        Trace.Debug(tmp);
+                        Trace.Debug(action_string);
                         return new DeviceActionResult(true);
                     }
                     catch (Exception ex)
                     {
-                        Trace.Debug(tmp + ex.Message);
+                        Trace.Debug(action_string + ex.Message);
                         Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                         continue;
                     }
                 }
-                Trace.Error(tmp);
+                Trace.Error(action_string);
                 return new DeviceActionResult(false);
 
             }
 
             private DeviceActionResult MemGet(ushort updatePort, uint address, uint length, out byte[] memory)
             {
-                string tmp = "";
-
-                tmp = String.Format("MemGet; port {0}; {1}B@0x{2:X}; ", updatePort, length, address);
-                tmp = actions_head_string + tmp;
+                string action_string = String.Format("MemGet; port {0}; {1}B@0x{2:X}; ", updatePort, length, address);
+                action_string = actions_head_string + action_string;
 
                 System.IO.MemoryStream buffer_to_return = new System.IO.MemoryStream();
                 // On failure, memory is a one-byte array, not null.
                 byte[] data_rxed = new byte[1];
                 memory = data_rxed;
 
-                if (!isDeviceLinkedUniquely(tmp))
+                if (!isDeviceLinkedUniquely(action_string))
                 {
                     return new DeviceActionResult(false);
                 }
-                if (!isAddressAndLengthInDeviceRange(address, length, tmp))
+                if (!isAddressAndLengthInDeviceRange(address, length, action_string))
                 {
                     return new DeviceActionResult(false);
                 }
 
                 if (about.max_memget_size < length)
                 {
-                    Trace.Error(tmp + "Dane zbyt długie dla bufora urządzenia (" + about.max_memget_size + "B)");
+                    Trace.Error(action_string + "Dane zbyt długie dla bufora urządzenia (" + about.max_memget_size + "B)");
                     return new DeviceActionResult(false);
                 }
 
@@ -1815,7 +1793,7 @@ namespace RalraLor
                 {
                     try
                     {
-                        Trace.Debug(tmp);
+                        Trace.Debug(action_string);
                         Command.MemGet(updatePort, address, length);
 
                         int timeToReceiveMem = utils.FindMemoryType(address).GetReadTime((int)length);
@@ -1825,7 +1803,7 @@ namespace RalraLor
                         if(mem_read_data.addr != address || mem_read_data.len != length)
                         {
 
-                        Trace.Debug(tmp + "Odpowiedź na memget ma nieoczekiwane parametry; zignorowano");
+                        Trace.Debug(action_string + "Odpowiedź na memget ma nieoczekiwane parametry; zignorowano");
                         continue;
                         }
 
@@ -1839,33 +1817,32 @@ namespace RalraLor
                     }
                     catch (Exception ex)
                     {
-                        Trace.Debug(tmp + ex.Message);
+                        Trace.Debug(action_string + ex.Message);
                         Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                         continue;
                     }
                 }
-                Trace.Error(tmp);
+                Trace.Error(action_string);
                 return new DeviceActionResult(false);
             }
 
             private DeviceActionResult MemMove(ushort updatePort, uint dst_address, uint src_address, uint length)
             {
-                string tmp = "";
-                tmp = String.Format("MemMove; port{0}; {1}B@0x{2:X}=>0x{3:X}; ", updatePort, length, src_address, dst_address);
-                tmp = actions_head_string + tmp;
+                string action_string = String.Format("MemMove; port{0}; {1}B@0x{2:X}=>0x{3:X}; ", updatePort, length, src_address, dst_address);
+                action_string = actions_head_string + action_string;
 
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
-                if (!isDeviceLinkedUniquely(tmp))
+                if (!isDeviceLinkedUniquely(action_string))
                 {
                     return new DeviceActionResult(false);
                 }
 
-                if (!isAddressAndLengthInDeviceRange(src_address, length, tmp + "src; "))
+                if (!isAddressAndLengthInDeviceRange(src_address, length, action_string + "src; "))
                 {
                     return new DeviceActionResult(false);
                 }
-                if (!isAddressAndLengthInDeviceRange(dst_address, length, tmp + "dst; "))
+                if (!isAddressAndLengthInDeviceRange(dst_address, length, action_string + "dst; "))
                 {
                     return new DeviceActionResult(false);
                 }
@@ -1874,7 +1851,7 @@ namespace RalraLor
                 // 0x100 and dst 0x100 + length are rejected.
                 if ((dst_address >= src_address && dst_address <= (src_address + length)) || (src_address >= dst_address && src_address <= (dst_address + length)))
                 {
-                    Trace.Error(tmp + "Obszar źródłowy i docelowy nakładają się na siebie");
+                    Trace.Error(action_string + "Obszar źródłowy i docelowy nakładają się na siebie");
                     return new DeviceActionResult(false);
                 }
 
@@ -1891,17 +1868,17 @@ namespace RalraLor
                         wait_time += utils.GetMemoryReadTime(src_address, length);
                         Command.Wait(wait_time);
 
-                        Trace.Debug(tmp);
+                        Trace.Debug(action_string);
                         return new DeviceActionResult(true);
                     }
                     catch (Exception ex)
                     {
-                        Trace.Debug(tmp + ex.Message);
+                        Trace.Debug(action_string + ex.Message);
                         Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                         continue;
                     }
                 }
-                Trace.Error(tmp);
+                Trace.Error(action_string);
                 return new DeviceActionResult(false);
             }
 
@@ -1911,12 +1888,10 @@ namespace RalraLor
             /// </summary>
             private DeviceActionResult DoReset(ushort updatePort)
             {
-                string tmp = "";
+                string action_string = String.Format("DoReset; port{0}; ", updatePort);
+                action_string = actions_head_string + action_string;
 
-                tmp = String.Format("DoReset; port{0}; ", updatePort);
-                tmp = actions_head_string + tmp;
-
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
                 try
                 {
@@ -1928,11 +1903,11 @@ namespace RalraLor
                 }
                 catch (Exception ex)
                 {
-                    Trace.Debug(tmp + ex.Message);
+                    Trace.Debug(action_string + ex.Message);
                     Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                 }
                 this.port = 0;
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
                 return new DeviceActionResult(true);
             }
 
@@ -1945,11 +1920,10 @@ namespace RalraLor
                     return new DeviceActionResult(false);
                 }
 
-                string tmp = "";
-                tmp = String.Format("BlockBus; port{0}; ", port);
-                tmp = actions_head_string + tmp;
+                string action_string = String.Format("BlockBus; port{0}; ", port);
+                action_string = actions_head_string + action_string;
 
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
 
                 try
                 {
@@ -1961,21 +1935,20 @@ namespace RalraLor
                 }
                 catch (Exception ex)
                 {
-                    Trace.Debug(tmp + ex.Message);
+                    Trace.Debug(action_string + ex.Message);
                     Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                 }
 
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
                 return new DeviceActionResult(true);
             }
 
             public DeviceActionResult PrintString(ushort updatePort, Defs.MessageType type, string string_to_print)
             {
-                string tmp = "";
-                tmp = String.Format("PrintString; port{0}; tekst:{1}; typ:{2}", updatePort, string_to_print, type.ToString());
-                tmp = actions_head_string + tmp;
+                string action_string = String.Format("PrintString; port{0}; tekst:{1}; typ:{2}", updatePort, string_to_print, type.ToString());
+                action_string = actions_head_string + action_string;
 
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
                 try
                 {
                     Command.Message(updatePort, type, string_to_print);
@@ -1983,10 +1956,10 @@ namespace RalraLor
                 }
                 catch (Exception ex)
                 {
-                    Trace.Debug(tmp + ex.Message);
+                    Trace.Debug(action_string + ex.Message);
                     Command.Wait(TIMEOUT_AFTER_EXCEPTION);
                 }
-                Trace.Debug(tmp);
+                Trace.Debug(action_string);
                 return new DeviceActionResult(true);
             }
 
@@ -2000,10 +1973,10 @@ namespace RalraLor
                 byte[] byte_stream = bytes_rxed[0];
 
                 GCHandle data_pinned_handle = GCHandle.Alloc(byte_stream, GCHandleType.Pinned);
-                T owner_hendler = (T)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(T));
+                T reply = (T)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(T));
                 data_pinned_handle.Free();
 
-                return owner_hendler;
+                return reply;
             }
 
             private T doWaitForWithBytes<T>(Defs.Cmds cmd_marker, int timeout_in_ms, out byte[] data_rxed)
@@ -2012,11 +1985,11 @@ namespace RalraLor
                 byte[] byte_stream = bytes_rxed[0];
 
                 GCHandle data_pinned_handle = GCHandle.Alloc(byte_stream, GCHandleType.Pinned);
-                T owner_hendler = (T)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(T));
+                T reply = (T)Marshal.PtrToStructure(data_pinned_handle.AddrOfPinnedObject(), typeof(T));
                 data_pinned_handle.Free();
 
                 data_rxed = byte_stream;
-                return owner_hendler;
+                return reply;
             }
             private Defs.cmd_info_t doWaitFor_CMD_INFO(int time_in_ms)
             {
@@ -2174,7 +2147,7 @@ namespace RalraLor
                  * przypisz wersję, jeżeli zaczyna się od "V " - przypisanie
                  * ma sens tylko wtedy, gdy info.version jest prawidłowe
                  */
-                string buffer1 = "";
+                string version_text = "";
                 // version_main is only taken when the text starts with "V ". Then exactly 6
                 // characters are copied. Otherwise it becomes "ERR!".
                 if(info.version[0] == 'V' && info.version[1] == ' ')
@@ -2182,15 +2155,15 @@ namespace RalraLor
                 for (int i = 0; i < 6; i++)
                 {
                     char new_letter = ((char)info.version[i]);
-                    buffer1 = buffer1 + new_letter;
+                    version_text = version_text + new_letter;
                 }
                 }
                 else
                 {
-                    buffer1 = "ERR!";
+                    version_text = "ERR!";
                 }
                 
-                version_main = buffer1;
+                version_main = version_text;
             }
 
             public CodeMemoryInfo mem_code
@@ -2309,12 +2282,12 @@ namespace RalraLor
 
             public byte CalculateChecksum(byte[] bytes)
             {
-                byte tmp = 0;
+                byte checksum = 0;
                 for (uint i=0;i<bytes.Length;++i)
                 {
-                    tmp = Command.crc_ibutton_update(tmp, bytes[i]);
+                    checksum = Command.crc_ibutton_update(checksum, bytes[i]);
                 }
-                return tmp;
+                return checksum;
             }
 
             public int GetInterfaceTransferTimeToPC(uint bytes_to_transfer_number)

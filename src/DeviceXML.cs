@@ -21,10 +21,10 @@ namespace RalraLor
         private static string packageFileFullNameTemp = packageFileFullName + ".tmp";
         private static string xmlPath = Application.StartupPath + Path.DirectorySeparatorChar + "firmware" + Path.DirectorySeparatorChar;
         private static string xmlFilePath = xmlPath + "firmware.xml";
-        private static string xmlPathReplace = Properties.Resources.Devices;
+        private static string xmlReplacement = Properties.Resources.Devices;
 
         private static XmlDocument xmldoc = new XmlDocument();
-        private static DownloadFinishHandler h;
+        private static DownloadFinishHandler downloadFinish;
 
 
         public static event DownloadFinishHandler DownloadFinishEvent
@@ -32,23 +32,23 @@ namespace RalraLor
             add
             {
                 DownloadFinishHandler startHandler, currentHandler, newHandler;
-                startHandler = h;
+                startHandler = downloadFinish;
                 do
                 {
                     currentHandler = startHandler;
                     newHandler = (DownloadFinishHandler)Delegate.Combine(currentHandler, value);
-                    startHandler = System.Threading.Interlocked.CompareExchange(ref h, newHandler, currentHandler);
+                    startHandler = System.Threading.Interlocked.CompareExchange(ref downloadFinish, newHandler, currentHandler);
                 } while (startHandler != currentHandler);
             }
             remove
             {
                 DownloadFinishHandler startHandler, currentHandler, newHandler;
-                startHandler = h;
+                startHandler = downloadFinish;
                 do
                 {
                     currentHandler = startHandler;
                     newHandler = (DownloadFinishHandler)Delegate.Remove(currentHandler, value);
-                    startHandler = System.Threading.Interlocked.CompareExchange(ref h, newHandler, currentHandler);
+                    startHandler = System.Threading.Interlocked.CompareExchange(ref downloadFinish, newHandler, currentHandler);
                 } while (startHandler != currentHandler);
             }
         }
@@ -167,7 +167,7 @@ namespace RalraLor
                 {
                     // gdy nie zostanie znaleziony plik ze zdefiniowanymi urzadzeniami
                     // to zostanie zaladowana plik zawarty w zasobach
-                    xmldoc.LoadXml(xmlPathReplace);
+                    xmldoc.LoadXml(xmlReplacement);
                 }
             }
 
@@ -246,8 +246,8 @@ namespace RalraLor
                     if (UnZipFile(packageFileFullName))
                     {
                         // powiadom o zakonczeniu
-                        if (h != null)
-                            h(); // trigger FinishEvent
+                        if (downloadFinish != null)
+                            downloadFinish(); // trigger FinishEvent
                         Trace.ImportantInfo("Nowe wersje oprogramowania są gotowe do użycia.");
 
                     }

@@ -527,12 +527,12 @@ namespace RalraLor
                 return;
             }
             
-            bool ret = false;
+            bool fastMode = false;
             // Devices whose parent has this ID are switched into fast mode around the transfer and
             // switched back after it.
             if (sel_dev.about.ID_of_parent == Command.ID_PC)
             {
-                ret = true;
+                fastMode = true;
                 Command.SetFastMode(true, sel_dev);
             }
 
@@ -545,10 +545,10 @@ namespace RalraLor
 	        // returns true.
 	        if (!memoryViewer.GetMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, (uint)DeviceXML.GetDataSettingsSize(sel_dev.about.type)))
 	        {
-	            settingsFastModeDevice = ret ? sel_dev : null;
+	            settingsFastModeDevice = fastMode ? sel_dev : null;
 	            czekacz.ShowDialog();
 	        }
-            else if (ret)
+            else if (fastMode)
                 Command.SetFastMode(false, sel_dev);
         }
         /// <summary>
@@ -611,10 +611,10 @@ namespace RalraLor
                 Trace.Warning("Zbyt duży plik. Zignorowano obszar wykraczający poza wielkość ustawień urządzenia.");
             }
 
-            bool ret = false;
+            bool fastMode = false;
             if (sel_dev.about.ID_of_parent == Command.ID_PC)
             {
-                ret = true;
+                fastMode = true;
                 Command.SetFastMode(true, sel_dev);
             }
                 
@@ -625,10 +625,10 @@ namespace RalraLor
             // As for the read, fast mode goes off in onMemoryWriteComplete when the write started.
             if (!memoryViewer.SendMemory(bcmem_check_t.BCMEM_CHECK_TYPE_DATA, 0, buffer))
             {
-                settingsFastModeDevice = ret ? sel_dev : null;
+                settingsFastModeDevice = fastMode ? sel_dev : null;
                 czekacz.ShowDialog();
             }
-            else if (ret)
+            else if (fastMode)
                 Command.SetFastMode(false, sel_dev);
             
         }

@@ -163,44 +163,44 @@ namespace RalraLor
         /// Backing delegate for ObjectSelected. Add and remove replace it as a whole, never change
         /// it in place.
         /// </summary>
-        ObjSelectedEventHandler l;
+        ObjSelectedEventHandler objectSelected;
         
         public event ObjSelectedEventHandler ObjectSelected
         {
             add
             {
-                ObjSelectedEventHandler handler = l;
-                ObjSelectedEventHandler vartmp;
-                // Lock-free update. If another thread changed l between the read and
+                ObjSelectedEventHandler handler = objectSelected;
+                ObjSelectedEventHandler currentHandler;
+                // Lock-free update. If another thread changed objectSelected between the read and
                 // CompareExchange, the exchange fails and returns the newer value, and the loop
                 // retries on it.
                 do
                 {
-                    vartmp = handler;
-                    ObjSelectedEventHandler val = (ObjSelectedEventHandler)Delegate.Combine(vartmp, value);
-                    handler = System.Threading.Interlocked.CompareExchange<ObjSelectedEventHandler>(ref l, val, vartmp);
+                    currentHandler = handler;
+                    ObjSelectedEventHandler newHandler = (ObjSelectedEventHandler)Delegate.Combine(currentHandler, value);
+                    handler = System.Threading.Interlocked.CompareExchange<ObjSelectedEventHandler>(ref objectSelected, newHandler, currentHandler);
                 }
-                while (handler != vartmp);
+                while (handler != currentHandler);
             }
             remove
             {
-                ObjSelectedEventHandler handler = l;
-                ObjSelectedEventHandler vartmp;
+                ObjSelectedEventHandler handler = objectSelected;
+                ObjSelectedEventHandler currentHandler;
                 do
                 {
-                    vartmp = handler;
-                    ObjSelectedEventHandler val = (ObjSelectedEventHandler)Delegate.Remove(vartmp, value); // nieważne czy na nullu czy nie
-                    handler = System.Threading.Interlocked.CompareExchange<ObjSelectedEventHandler>(ref l, val, vartmp);
+                    currentHandler = handler;
+                    ObjSelectedEventHandler newHandler = (ObjSelectedEventHandler)Delegate.Remove(currentHandler, value); // nieważne czy na nullu czy nie
+                    handler = System.Threading.Interlocked.CompareExchange<ObjSelectedEventHandler>(ref objectSelected, newHandler, currentHandler);
                 }
-                while (handler != vartmp);
+                while (handler != currentHandler);
             }
         }
 
         protected virtual void OnObjectSelected(ObjSelectedArgs e)
         {
-            if (l != null)
+            if (objectSelected != null)
             {
-                l(this, e);
+                objectSelected(this, e);
             }
         }
         #endregion
@@ -337,18 +337,18 @@ namespace RalraLor
 
                 if (dev.about.version_main.StartsWith("V "))
                 {
-                    bool ac = false;
-                    // An empty list leaves ac false, so the " ^" mark is added.
+                    bool version_found = false;
+                    // An empty list leaves version_found false, so the " ^" mark is added.
                     FirmwareFile[] fs =  DeviceXML.GetFirmwareFiles(dev.about.type);
                     foreach (FirmwareFile f in fs)
                     {
                         if ( pureVersion(dev.about.version_main).Equals(pureVersion(f.version)) )
                         {
-                            ac = true;
+                            version_found = true;
                             break;
                         }
                     }
-                    if (!ac) { ret += " ^"; }
+                    if (!version_found) { ret += " ^"; }
                 }
                 else
                 {
@@ -515,8 +515,8 @@ namespace RalraLor
 
             if (this.get_node_id(tree_to_use.SelectedNode) != parent_ID)
             {
-                TreeNode nul = this.null_object_to_new_node("brak:" + parent_ID, parent_ID);
-                tree_to_use.SelectedNode.Nodes.Add(nul);
+                TreeNode placeholder = this.null_object_to_new_node("brak:" + parent_ID, parent_ID);
+                tree_to_use.SelectedNode.Nodes.Add(placeholder);
             }
             
             select_tree_node_by_ID(parent_ID, tree_to_use);

@@ -211,7 +211,7 @@ namespace RalraLor
         {
             // Read before Reset, which clears the flag; true means the user closed the window
             // before Done.
-            bool uwak_exit = !itsShouldBeClosed;
+            bool forcedExit = !itsShouldBeClosed;
 
             Reset();
 
@@ -220,7 +220,7 @@ namespace RalraLor
 
             if (OnExit != null)
             {
-                OnExit(this, uwak_exit);
+                OnExit(this, forcedExit);
             }
         }
 
