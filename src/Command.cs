@@ -692,7 +692,7 @@ namespace RalraLor
             Trace.Debug("JmpMain: port: " + port);
 
             Defs.cmd_jump_main_t jumpMain = new Defs.cmd_jump_main_t();
-            jumpMain.dummy = (byte)0;
+            jumpMain.dummy = 0;
 
 			MemoryStream cmdData = new MemoryStream();
             cmdData.Write(Command.StructureToByteArray(jumpMain), 0, Marshal.SizeOf(jumpMain));
@@ -797,7 +797,7 @@ namespace RalraLor
 			byte crcValue = 0;
 			byte localByte = 0;
 
-			globalWriter.Write((byte)LINK_MARKER);
+			globalWriter.Write(LINK_MARKER);
 
 			for (uint i=0; i<localStreamBuff.Length; i++)
 			{ 
@@ -806,17 +806,17 @@ namespace RalraLor
 
 				//funkcja działa na nibblach
 				localByte = (byte)(localStreamBuff[i] & 0x0F);
-				globalWriter.Write((byte)(localByte));
+				globalWriter.Write(localByte);
 
 				localByte = (byte)(localStreamBuff[i] >> 4);
-				globalWriter.Write((byte)(localByte));
+				globalWriter.Write(localByte);
 			}
 
 			//wysyłanie crc
 			globalWriter.Write((byte)(crcValue & 0x0F));
 			globalWriter.Write((byte)(crcValue >> 4));
 
-			globalWriter.Write((byte)EOT_MARKER);
+			globalWriter.Write(EOT_MARKER);
 
 			string msg = "Wysyłanie: " + globalStream.ToArray().Length + " bajtów" +
 						  FormatShortMessage(globalStream.ToArray(), 8);
@@ -889,7 +889,7 @@ namespace RalraLor
             byte crcValue = 0;
             byte localByte = 0;
 
-            globalWriter.Write((byte)FROM_PC_MARKER);
+            globalWriter.Write(FROM_PC_MARKER);
 
             for (uint i = 0; i < localStreamBuff.Length; i++)
             {
@@ -898,17 +898,17 @@ namespace RalraLor
 
                 //funkcja działa na nibblach
                 localByte = (byte)(localStreamBuff[i] & 0x0F);
-                globalWriter.Write((byte)(localByte));
+                globalWriter.Write(localByte);
 
                 localByte = (byte)(localStreamBuff[i] >> 4);
-                globalWriter.Write((byte)(localByte));
+                globalWriter.Write(localByte);
             }
             
             //wysyłanie crc
             globalWriter.Write((byte)(crcValue & 0x0F));
             globalWriter.Write((byte)(crcValue >> 4));
 
-            globalWriter.Write((byte)EOT_MARKER);
+            globalWriter.Write(EOT_MARKER);
 
             string msg = "Wysyłanie: " + globalStream.ToArray().Length + " bajtów" +
                          FormatShortMessage(globalStream.ToArray(), 8);

@@ -422,7 +422,7 @@ namespace RalraLor
                 byte[] dataToSend = buffer.ToArray();
 
                 /* wysyłamy bufor z poleceniem zapisu w nowym miejscu */
-                bool success = MemSetAndChk(updatePort, dataToSend, ((uint)address) + i);
+                bool success = MemSetAndChk(updatePort, dataToSend, address + i);
                 if (!success)
                 {
                     Waiter.SetProgress(0, Waiter.Level.High);
@@ -462,7 +462,7 @@ namespace RalraLor
                 {
                     Command.MemMove(updatePort,                                                 /* RAM to Code */
                                                 about.mem_ram.addr, 
-                                                (uint)(segment.info.addr + segmentOffset), 
+                                                segment.info.addr + segmentOffset, 
                                                 num_of_bytes_to_move);
                     Command.Wait(about.mem_code.GetMoveTime((int)num_of_bytes_to_move));
 
@@ -592,7 +592,7 @@ namespace RalraLor
             {
                 //ile bajtów jeszcze mogę zmieścić w danej sekwencji
                 actualRamLength = segment.info.length - offsetInSegment;
-                trailingBytesNumber = (uint)(ramLength - actualRamLength);
+                trailingBytesNumber = ramLength - actualRamLength;
             }
             Trace.Debug("=========== SetRam() =================");
 
@@ -1739,15 +1739,12 @@ namespace RalraLor
                     return new DeviceActionResult(false);
                 }
 
-                // The result of this call is not used.
-                Command.GetCrc(memory);
-
                 for (int i = 0; i < MEM_SET_RETRIES; i++)
                 {
                     try
                     {
                         Command.MemSet(updatePort, address, memory);
-                        Command.Wait((int)utils.GetMemoryWriteTime(address, (uint)memory.Length));
+                        Command.Wait(utils.GetMemoryWriteTime(address, (uint)memory.Length));
 
                         Trace.Debug(action_string);
                         return new DeviceActionResult(true);
@@ -2306,7 +2303,7 @@ namespace RalraLor
             {
                 MemoryInfo info = FindMemoryType(address_);
                 if(info != null)
-                    return info.GetWriteTime((int)length_)+0;
+                    return info.GetWriteTime((int)length_);
                 else
                     throw new Exception("Nie znaleziono pamięci!");
 
@@ -2316,7 +2313,7 @@ namespace RalraLor
             {
                 MemoryInfo info = FindMemoryType(address_);
                 if(info != null)
-                    return info.GetReadTime((int)length_)+0;
+                    return info.GetReadTime((int)length_);
                 else
                     throw new Exception("Nie znaleziono pamięci!");
             }

@@ -266,7 +266,6 @@ namespace RalraLor
 
         public static void GetPagePackageChecksum(string site)
         {
-            StringBuilder sb = new StringBuilder();
             HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(site + checksumPage);
             webRequest.BeginGetResponse(new AsyncCallback(RespCallback), webRequest);
         }

@@ -493,7 +493,6 @@ namespace RalraLor
                 return;
             }
 
-            ToolStripMenuItem item = (ToolStripMenuItem)sender;
             Device sel_dev = (Device)drzewko.GetSelectedTreeObject();
             if (sel_dev == null)
                 return;
@@ -563,7 +562,6 @@ namespace RalraLor
                 return;
             }
 
-            ToolStripMenuItem item = (ToolStripMenuItem)sender;
             Device sel_dev = (Device)drzewko.GetSelectedTreeObject();
             if (sel_dev == null)
                 return;
@@ -708,7 +706,6 @@ namespace RalraLor
 
             object item = listBox_updateList.SelectedItem;
             int ind = listBox_updateList.Items.IndexOf(item);
-            int cnt = listBox_updateList.Items.Count;
             
             if (ind > 0)
             {

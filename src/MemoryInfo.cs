@@ -98,7 +98,7 @@ namespace RalraLor
         public int GetReadTime(int number_of_bytes_to_read)
         {
             long scale = 1000;
-            return (int)((long)number_of_bytes_to_read * (long)byte_read_time / scale);
+            return (int)((long)number_of_bytes_to_read * byte_read_time / scale);
         }
 
         public bool IsSegmentInBounds(MemorySegment segment_to_check)

@@ -441,7 +441,7 @@ namespace RalraLor
             for (int ii = 0; ii < nodes.Count; ii++)
             {
                 //znaleziono
-                if (((TreeNode)nodes[ii]).Tag == obj_to_look_for)
+                if (nodes[ii].Tag == obj_to_look_for)
                 {
                     tree_to_select.SelectedNode = nodes[ii];
                     tree_to_select.Select();
