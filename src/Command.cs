@@ -21,26 +21,26 @@ namespace RalraLor
 		public const UInt32 ID_PC = 0x3A696969;
 
         // znaczniki ramki
-        const byte FROM_PC_MARKER = 0x55;
-        const byte TO_PC_MARKER = 0x66;
-        const byte LINK_MARKER = 0x33;
-        const byte EOT_MARKER = 0xAA;
+        const byte FROM_PC_MARKER = (byte)Defs.BusByte.FROM_PC_MARKER;
+        const byte TO_PC_MARKER = (byte)Defs.BusByte.TO_PC_MARKER;
+        const byte LINK_MARKER = (byte)Defs.BusByte.LINK_MARKER;
+        const byte EOT_MARKER = (byte)Defs.BusByte.EOT_MARKER;
 
         // kody komend
-        const byte CMD_BROADSHOUT_START = 0x62;
-        const byte CMD_MEM_CHK = 0x63;
-        const byte CMD_ERASE_CODE = 0x65;
-        const byte CMD_MEM_GET = 0x67;
-        const byte CMD_DEVICE_INFO = 0x69;
-        const byte CMD_JUMP_MAIN = 0x6A;
-        const byte CMD_BUS_BLOCK = 0x6B;
-        const byte CMD_MEM_MOVE = 0x6D;
-        const byte CMD_MEM_SET = 0x73;
-        const byte CMD_MESSAGE = 0x74;
-        const byte CMD_VERBOSITY = 0x76;
+        const byte CMD_BROADSHOUT_START = (byte)Defs.Cmds.CMD_BROADSHOUT_START;
+        const byte CMD_MEM_CHK = (byte)Defs.Cmds.CMD_MEM_CHK;
+        const byte CMD_ERASE_CODE = (byte)Defs.Cmds.CMD_ERASE_CODE;
+        const byte CMD_MEM_GET = (byte)Defs.Cmds.CMD_MEM_GET;
+        const byte CMD_DEVICE_INFO = (byte)Defs.Cmds.CMD_INFO;
+        const byte CMD_JUMP_MAIN = (byte)Defs.Cmds.CMD_JMP_MAIN;
+        const byte CMD_BUS_BLOCK = (byte)Defs.Cmds.CMD_BUS_BLOCK;
+        const byte CMD_MEM_MOVE = (byte)Defs.Cmds.CMD_MEM_MOVE;
+        const byte CMD_MEM_SET = (byte)Defs.Cmds.CMD_MEM_SET;
+        const byte CMD_MESSAGE = (byte)Defs.Cmds.CMD_MESSAGE;
+        const byte CMD_VERBOSITY = (byte)Defs.Cmds.CMD_VERBOSITY;
 
         // maksymalna długość komunikatu
-        const int MAX_MESSAGE_LENGTH = 64;
+        const int MAX_MESSAGE_LENGTH = Defs.MESSAGE_LENGTH;
 
         // tryby timeoutu
         public enum eTimeoutMode
