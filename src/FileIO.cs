@@ -30,20 +30,20 @@ namespace RalraLor
             // k=k mod n, w przypadku gdy  k>n; aby zmniejszyc ilosc mnozen;
             k %= n;
             // (k^p) mod n
-            ulong pom1 = 1; // zmienna przechowujaca wynik potegowania
-            ulong pom2 = k; // zmienna przechowujaca wielokrotnosc liczby podnoszonej do potegi
+            ulong result = 1; // zmienna przechowujaca wynik potegowania
+            ulong square = k; // zmienna przechowujaca wielokrotnosc liczby podnoszonej do potegi
             uint m = (uint)pBin.Length; // ilosc bitow w binarnej postaci wykladnika potegi
             for (; m > 0; m--)
             {
                 if (p_tab[m - 1] == '1')
                 {
-                    pom1 *= pom2; 	// mnozy wynik przez wielokrotnosc liczby podn do potegi,
-                    pom1 %= n; // reszta z dzielenia przez n;
+                    result *= square; 	// mnozy wynik przez wielokrotnosc liczby podn do potegi,
+                    result %= n; // reszta z dzielenia przez n;
                 }
-                pom2 *= pom2; // mnozy wielokrotnosc liczby podnoszonej do potegi przez siebie samego,
-                pom2 %= n; // reszta z dzielenia przez n;
+                square *= square; // mnozy wielokrotnosc liczby podnoszonej do potegi przez siebie samego,
+                square %= n; // reszta z dzielenia przez n;
             }
-            return (uint)pom1;
+            return (uint)result;
         }
         private static uint[] CryptNumbers(uint[] numbers, uint n, uint e)
         {
