@@ -2279,12 +2279,7 @@ namespace RalraLor
 
             public byte CalculateChecksum(byte[] bytes)
             {
-                byte checksum = 0;
-                for (uint i=0;i<bytes.Length;++i)
-                {
-                    checksum = Command.crc_ibutton_update(checksum, bytes[i]);
-                }
-                return checksum;
+                return Command.GetCrc(bytes);
             }
 
             public int GetInterfaceTransferTimeToPC(uint bytes_to_transfer_number)
